@@ -1,0 +1,13 @@
+namespace Analytics
+{
+  public enum LogLevel
+  {
+    /// <summary>
+    /// None is zero, the default level.
+    /// </summary>
+    None,
+    CriticalOnly,
+    Debug,
+    All,
+  }
+}

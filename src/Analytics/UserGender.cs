@@ -1,0 +1,12 @@
+namespace Analytics
+{
+  public enum UserGender
+  {
+    /// <summary>
+    /// None is zero, the default value.
+    /// </summary>
+    None,
+    Male,
+    Female,
+  }
+}

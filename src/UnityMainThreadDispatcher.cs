@@ -1,0 +1,58 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+
+public class UnityMainThreadDispatcher : MonoBehaviour
+{
+
+	public static UnityMainThreadDispatcher instance = null;
+
+    private static readonly Queue<Action> _executionQueue = new Queue<Action>();
+    public void Update()
+    {
+        lock (_executionQueue)
+        {
+            while (_executionQueue.Count > 0)
+            {
+                _executionQueue.Dequeue().Invoke();
+            }
+        }
+    }
+    /// <summary>
+    /// Locks the queue and adds the IEnumerator to the queue
+    /// </summary>
+    /// <param name="action">IEnumerator function that will be executed from the main thread.</param>
+    public void Enqueue(IEnumerator action)
+    {
+        lock (_executionQueue)
+        {
+            _executionQueue.Enqueue(() =>
+            {
+                StartCoroutine(action);
+            });
+        }
+    }
+
+    /// <summary>
+    /// Locks the queue and adds the Action to the queue
+    /// </summary>
+    /// <param name="action">function that will be executed from the main thread.</param>
+    public void Enqueue(Action action)
+    {
+        Enqueue(ActionWrapper(action));
+    }
+    IEnumerator ActionWrapper(Action a)
+    {
+        a();
+        yield return null;
+    }
+    
+    void Awake()
+    {
+    	if(instance == null)
+    	{
+    		instance = this;
+    	}
+    }
+}
