@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CrushSaga;
 using MiniJSON;
 using Analytics;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CrushSaga;
 
 /// <summary>
 /// A pool slot that wraps one pooled effect.

@@ -38,7 +38,7 @@ public class NoticePanelScript : PopPanel {
 		base.InitAndShow ();
 		
 		// Types not listed here keep the prefab's default text.
-		if (mNoticeType == NoticeType.FBLogin) {
+		if (mNoticeType == NoticeType.FbNeedLogin) {
 			descriptionText.text = "You must connect to Facebook first!";
 		} else if (mNoticeType == NoticeType.HeartFull) {
 			descriptionText.text = "Your heart is full!";
@@ -60,7 +60,7 @@ public class NoticePanelScript : PopPanel {
 		// Hides first, then acts; QuitGame ends the process right away instead of going through
 		// Application.Quit.
 		HideAndDestroy ();
-		if (mNoticeType == NoticeType.FBLogin) {
+		if (mNoticeType == NoticeType.FbNeedLogin) {
 			FBHandler.instance.Login();
 		}else if ( mNoticeType == NoticeType.QuitGame ) {
 			System.Diagnostics.Process.GetCurrentProcess().Kill();

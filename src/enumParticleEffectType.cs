@@ -74,4 +74,8 @@ public enum enumParticleEffectType
 	EnumPSEffectType_BOTTLEBREATH = 74,
 	EnumPSEffectType_SAVEELEMBOTTLE = 75,
     EnumPSEffectType_WATERBUBBLE = 76,
+    enumPSEffectType_Leaf,
+    enumPSEffectType_Snow,
+    enumPSEffectType_DieHard,
+    EnumPSEffectType_SAVEHONEYCOMB,
 }

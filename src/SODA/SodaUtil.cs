@@ -4949,6 +4949,31 @@ namespace SODA
 				}
 			}
 		}
+
+		// 每步之后把姜饼人放回它所在网格的位置,它的动画也跟着网格走
+		public static void updateGingerPos()
+		{
+			TileLayer layerElem = getLayerByName("elem");
+			int startX = m_tileMapInstance.getSubBoardStartX();
+			int startY = m_tileMapInstance.getSubBoardStartY();
+			int endX = m_tileMapInstance.getSubBoardEndX();
+			int endY = m_tileMapInstance.getSubBoardEndY();
+			for (int i = startY; i < endY; i++)
+			{
+				for (int j = startX; j < endX; j++)
+				{
+                    int nKey = (int)(m_tileMapInstance.MapSize.x * i + j);
+					Tile elemTile = layerElem.Tiles[nKey];
+					if (elemTile == null || !elemTile.isGingerman())
+					{
+						continue;
+					}
+					Vector2 pos = GetGridIndexPosInWorldSpace(new Vector2(elemTile.m_nCol, elemTile.m_nRow));
+					Vector3 curPos = elemTile.gameObject.transform.position;
+					elemTile.gameObject.transform.position = new Vector3(pos.x, pos.y, curPos.z);
+				}
+			}
+		}
         #endregion
 		
 		// 气泡兔子会眨动眼睛，现采用随机

@@ -1631,7 +1631,7 @@ namespace SODA
             // m_bUseFishPropTime stays set.
             enumTILETYPE enumTargetType = SodaUtil.fishSelectRandomTile(ref pFishTile, ref fishTargetPos, !pFishTile.m_bJamBeeFlag);
 
-            if (enumTargetType == enumTILETYPE.TILE_TYPE_NULL)
+            if (enumTargetType == enumTILETYPE.TileType_NULL)
             {
                 CookieLog.Log("---- useFishT --fishTarget==null?--error!----");
                 return;
@@ -1743,7 +1743,7 @@ namespace SODA
             Vector3 fishTargetPos = new Vector3(0, 0, 0);
             enumTILETYPE enumTargetType = SodaUtil.fishSelectRandomTile(ref pFishTile, ref fishTargetPos, !pFishTile.m_bJamBeeFlag);
 
-            if (enumTargetType == enumTILETYPE.TILE_TYPE_NULL)
+            if (enumTargetType == enumTILETYPE.TileType_NULL)
             {
                 CookieLog.Log("---- useFish4V --fishTarget==null?--error!----");
                 return;
@@ -1871,7 +1871,7 @@ namespace SODA
             Vector3 fishTargetPos = new Vector3(0, 0, 0);
             enumTILETYPE enumTargetType = SodaUtil.fishSelectRandomTile(ref pFishTile, ref fishTargetPos, !pFishTile.m_bJamBeeFlag);
 
-            if (enumTargetType == enumTILETYPE.TILE_TYPE_NULL)
+            if (enumTargetType == enumTILETYPE.TileType_NULL)
             {
                 CookieLog.Log("---- useFish4H --fishTarget==null?--error!----");
                 return;

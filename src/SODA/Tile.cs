@@ -20,8 +20,8 @@ namespace SODA
 		public bool m_bIsNeedRemove;
 		public bool m_bHasRemoved;
 		public bool m_bFishTarget;
-		public enumPROPTYPE m_enumPropType = enumPROPTYPE.PropType_NONE;
-		public enumPROPTYPE m_enumRewardPropType = enumPROPTYPE.PropType_NONE;
+		public enumPROPTYPE m_enumPropType = enumPROPTYPE.PropType_NULL;
+		public enumPROPTYPE m_enumRewardPropType = enumPROPTYPE.PropType_NULL;
 		public bool m_bRemoveAll;
 		public int m_nRemoveType;
 
@@ -523,7 +523,7 @@ namespace SODA
 		
 		public bool isCanMoveProp()
 		{
-			if (enumPROPTYPE.PropType_NONE == m_enumPropType)
+			if (enumPROPTYPE.PropType_NULL == m_enumPropType)
 			{
 				return false;
 			}
@@ -537,7 +537,7 @@ namespace SODA
 		/// </summary>
 		public string getRewardPropTag()
 		{
-			if (enumPROPTYPE.PropType_NONE == m_enumRewardPropType)
+			if (enumPROPTYPE.PropType_NULL == m_enumRewardPropType)
 			{
 				return string.Empty;
 			}
@@ -1331,7 +1331,7 @@ namespace SODA
 				}
 				else if (false == SodaUtil.m_tileMapInstance.m_bUseFishPropTime || SodaUtil.m_tileMapInstance.m_bSwapProp5AndPropFish)
 				{
-					if (dir == enumDropDir.DropDir_None)
+					if (dir == enumDropDir.DropDir_NULL)
 					{
 						break;
 					}
