@@ -42,6 +42,7 @@ namespace UnityEngine
 		/// <summary>Forgets every object and timer, for a fresh start in the same process.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in s_listObjects.ToArray()) if (!go.m_bDestroyed && go.transform.parent == null) DestroyNow(go);
 			s_listObjects.Clear(); s_listCoroutines.Clear(); s_listDestroy.Clear(); s_listInvokes.Clear(); s_listFrameActions.Clear();
 			s_strPendingScene = null; QuitRequested = false; CurrentScene = "";
 			Time.Reset(); s_fFixedTime = 0f; Input.Reset(); PlayerPrefs.Reload();

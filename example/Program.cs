@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays Unity's part: builds the first scene, runs frames, builds each scene that LoadLevel names,
+/// and takes the player's input as typed lines:
+///   click NAME          a click on the active button of that name (its onClick)
+///   call TYPE.METHOD [ARG]  a call of a public handler of the active component of that type (its result is printed)
+///   escape              the Escape key
+///   wait SECONDS        simulated time passes
+///   screen              prints what the screen shows
+///   quit                ends the program
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		Console.OutputEncoding = Encoding.UTF8;
+		Boot();
+		Engine.Run(1f);
+		Console.WriteLine(Screen());
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			try
+			{
+				if (line == "quit") break;
+				string result = Command(line);
+				if (result != null) Console.WriteLine(result);
+			}
+			catch (Exception e) { Console.WriteLine("Error: " + e.Message); }
+		}
+		return 0;
+	}
+
+	/// <summary>Starts the engine on the first scene.</summary>
+	public static void Boot()
+	{
+		Engine.Reset();
+		Engine.Scenes = Scenes.Names.ToList();
+		Engine.SceneBuilder = Scenes.Build;
+		Engine.BuildScene(Scenes.Names[0]);
+	}
+
+	/// <summary>Runs one typed command, then a little simulated time; returns what to print.</summary>
+	public static string Command(string line)
+	{
+		string[] parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		switch (parts[0])
+		{
+			case "screen":
+				return Screen();
+			case "wait":
+				Engine.Run(float.Parse(parts[1], CultureInfo.InvariantCulture));
+				return null;
+			case "click":
+				Button button = Find<Button>(parts[1]);
+				if (button == null) return "No active button " + parts[1];
+				button.Click();
+				break;
+			case "call":
+				string arg = parts.Length > 2 ? string.Join(" ", parts.Skip(2)) : null;
+				string result = Describe(Call(parts[1], arg));
+				Engine.Run(1f);
+				return result;
+			case "escape":
+				Input.PressKey(KeyCode.Escape);
+				Engine.Step();
+				Input.ReleaseKey(KeyCode.Escape);
+				break;
+			default:
+				return "Unknown command " + parts[0];
+		}
+		Engine.Run(1f);
+		return null;
+	}
+
+	static T Find<T>(string name) where T : Component
+	{
+		return Engine.Live().Where(g => g.activeInHierarchy && g.name == name)
+			.Select(g => g.GetComponent<T>()).LastOrDefault(c => c != null);
+	}
+
+	/// <summary>Calls TYPE.METHOD on the active component of that type, with the argument converted to the parameter's type
+	/// (a number, a string, or the name of an object whose component of that type is passed).</summary>
+	static object Call(string target, string arg)
+	{
+		int dot = target.LastIndexOf('.');
+		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+		Type type = AssetJson.FindType(typeName);
+		Component comp = Engine.Live().Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).LastOrDefault(c => c != null);
+		object instance = comp;
+		MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+		if (m == null) throw new ArgumentException("No public " + method + " on " + typeName);
+		if (!m.IsStatic && comp == null)
+		{
+			PropertyInfo inst = type.GetProperty("instance", BindingFlags.Public | BindingFlags.Static);
+			FieldInfo instField = type.GetField("instance", BindingFlags.Public | BindingFlags.Static);
+			instance = inst != null ? inst.GetValue(null) : instField != null ? instField.GetValue(null) : null;
+			if (instance == null) throw new ArgumentException("No active " + typeName);
+		}
+		object[] values = null;
+		if (arg != null)
+		{
+			Type p = m.GetParameters()[0].ParameterType;
+			if (typeof(UnityEngine.Object).IsAssignableFrom(p))
+			{
+				GameObject go = Engine.Live().LastOrDefault(g => g.activeInHierarchy && g.name == arg);
+				values = new object[] { p == typeof(GameObject) ? (object)go : go == null ? null : go.GetComponent(p) };
+			}
+			else values = new[] { Convert.ChangeType(arg, p, CultureInfo.InvariantCulture) };
+		}
+		object ret = m.Invoke(m.IsStatic ? null : instance, values);
+		return m.ReturnType == typeof(void) ? null : new[] { ret };
+	}
+
+	/// <summary>A returned value as text: a plain value as it is, an object as its public fields.</summary>
+	static string Describe(object boxed)
+	{
+		if (boxed == null) return null;
+		object v = ((object[])boxed)[0];
+		if (v == null) return "= null";
+		if (v.GetType().IsPrimitive || v is string || v.GetType().IsEnum) return "= " + v;
+		return "= " + string.Join(", ", v.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + f.GetValue(v)));
+	}
+
+	/// <summary>The active objects of the scene with their texts.</summary>
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("[" + Engine.CurrentScene + "]");
+		foreach (GameObject root in Engine.Live().Where(g => g.transform.parent == null && g.activeInHierarchy))
+			Print(root, 0, sb);
+		return sb.ToString().TrimEnd();
+	}
+
+	static void Print(GameObject go, int depth, StringBuilder sb)
+	{
+		if (go.hideFlags == HideFlags.HideInHierarchy) return;
+		StringBuilder line = new StringBuilder(new string(' ', depth * 2) + go.name);
+		Text text = go.GetComponent<Text>();
+		if (text != null && text.enabled) line.Append(" \"" + text.text + "\"");
+		Button button = go.GetComponent<Button>();
+		if (button != null) line.Append(button.interactable ? " [button]" : " [button, disabled]");
+		Image image = go.GetComponent<Image>();
+		if (image != null && image.sprite != null) line.Append(" <" + image.sprite.name + ">");
+		sb.AppendLine(line.ToString());
+		foreach (Transform child in go.transform)
+			if (child.gameObject.activeSelf) Print(child.gameObject, depth + 1, sb);
+	}
+}
