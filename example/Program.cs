@@ -24,6 +24,15 @@ public static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Console.OutputEncoding = Encoding.UTF8;
+		// The game's server stand-in; http_proxy points the game's requests at it.
+		string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+		string data = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
+		using (new GameServer(string.IsNullOrEmpty(port) ? 4000 : int.Parse(port), string.IsNullOrEmpty(data) ? "server.json" : data))
+			return Run();
+	}
+
+	static int Run()
+	{
 		Boot();
 		Engine.Run(1f);
 		Console.WriteLine(Screen());

@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity), a sign-in service that is not rebuilt.
 // It logs in the user named by the settings FB_USER_ID and FB_USER_NAME (no user set: the login is
 // cancelled), and answers the Graph calls the game makes from its own data file, named by the setting
-// FB_DATA: {"users":{"id":{"name":..,"friends":[ids]}},"requests":[{"id","from","to","message","data"}],"posts":[...]}.
+// FB_DATA (default: fb.json beside the build, copied from this folder): {"users":{"id":{"name":..,"friends":[ids]}},"requests":[{"id","from","to","message","data"}],"posts":[...]}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,7 +54,7 @@ namespace Facebook.Unity
 		/// <summary>The stand-in's data file (users, friends, app requests, posts).</summary>
 		public static string DataPath
 		{
-			get { string p = Environment.GetEnvironmentVariable("FB_DATA"); return string.IsNullOrEmpty(p) ? "fb.json" : p; }
+			get { string p = Environment.GetEnvironmentVariable("FB_DATA"); return string.IsNullOrEmpty(p) ? System.IO.Path.Combine(AppContext.BaseDirectory, "fb.json") : p; }
 		}
 		static JsonObject Load()
 		{

@@ -334,11 +334,14 @@ namespace UnityEngine
 				BuildScene(scene);
 			}
 		}
-		/// <summary>Runs frames for the given simulated seconds.</summary>
+		/// <summary>Runs frames for the given simulated seconds, then goes on while a WWW request is under way
+		/// (up to 20 s of real time), so answers that take real time arrive.</summary>
 		public static void Run(float seconds)
 		{
 			int n = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime));
 			for (int i = 0; i < n && !QuitRequested; i++) Step();
+			DateTime until = DateTime.Now.AddSeconds(20);
+			while (WWW.Pending > 0 && DateTime.Now < until && !QuitRequested) { System.Threading.Thread.Sleep(10); Step(); }
 		}
 
 		internal static void LoadLevel(string name) { s_strPendingScene = name; }

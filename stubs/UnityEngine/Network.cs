@@ -24,6 +24,9 @@ namespace UnityEngine
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+		static int s_nPending;
+		/// <summary>Requests still under way.</summary>
+		public static int Pending { get { return s_nPending; } }
 		readonly Task m_task;
 		byte[] m_bytes = new byte[0];
 		string m_strError;
@@ -34,6 +37,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			System.Threading.Interlocked.Increment(ref s_nPending);
 			m_task = Fetch(url, postData, headers);
 		}
 		async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
@@ -52,6 +56,7 @@ namespace UnityEngine
 				if (!resp.IsSuccessStatusCode) m_strError = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 			}
 			catch (Exception e) { m_strError = e.GetBaseException().Message; }
+			finally { System.Threading.Interlocked.Decrement(ref s_nPending); }
 		}
 		public string url { get; private set; }
 		public bool isDone { get { return m_task.IsCompleted; } }
