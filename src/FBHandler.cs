@@ -124,9 +124,10 @@ public class FBHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Does nothing yet; callers get no effect.
+	/// Posts a share with the given title and message.
 	/// </summary>
 	public void Share(string title, string message)	{
+		FB.ShareLink(contentTitle: title, contentDescription: message);
 	}
 
 	/// <summary>

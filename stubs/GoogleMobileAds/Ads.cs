@@ -51,7 +51,8 @@ namespace GoogleMobileAds.Api
 
 	public class RewardBasedVideoAd
 	{
-		static readonly RewardBasedVideoAd s_instance = new RewardBasedVideoAd();
+		static RewardBasedVideoAd s_instance = new RewardBasedVideoAd();
+		static RewardBasedVideoAd() { Engine.Resetting += () => s_instance = new RewardBasedVideoAd(); }
 		bool m_bLoaded;
 		string m_strAdUnitId;
 		public static RewardBasedVideoAd Instance { get { return s_instance; } }

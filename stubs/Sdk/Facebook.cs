@@ -48,6 +48,7 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
+		static FB() { Engine.Resetting += () => { AccessToken.CurrentAccessToken = null; IsInitialized = false; }; }
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 

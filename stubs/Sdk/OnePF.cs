@@ -67,6 +67,7 @@ namespace OnePF
 		static readonly List<Purchase> s_owned = new List<Purchase>();
 		static bool s_bInitialized;
 		static int s_nOrders;
+		static OpenIAB() { Engine.Resetting += () => { s_owned.Clear(); s_bInitialized = false; }; }
 
 		/// <summary>Whether purchases are paid. Off: every purchase fails unpaid. Only a test sets it.</summary>
 		public static bool TestPays { get; set; }

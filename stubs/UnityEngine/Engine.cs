@@ -39,9 +39,13 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static float FrameTime = 1f / 30f;
 
+		/// <summary>Raised by Reset, so the stand-ins of outside services start afresh too, as in a new process.</summary>
+		public static event Action Resetting;
+
 		/// <summary>Forgets every object and timer, for a fresh start in the same process.</summary>
 		public static void Reset()
 		{
+			if (Resetting != null) Resetting();
 			foreach (GameObject go in s_listObjects.ToArray()) if (!go.m_bDestroyed && go.transform.parent == null) DestroyNow(go);
 			s_listObjects.Clear(); s_listCoroutines.Clear(); s_listDestroy.Clear(); s_listInvokes.Clear(); s_listFrameActions.Clear();
 			s_strPendingScene = null; QuitRequested = false; CurrentScene = "";
