@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// Plays Unity's part: builds the first scene, runs frames, builds each scene that LoadLevel names,
 /// and takes the player's input as typed lines:
 ///   click NAME          a click on the active button of that name (its onClick)
-///   call TYPE.METHOD [ARG]  a call of a public handler of the active component of that type (its result is printed)
+///   call TYPE.METHOD [ARGS]  a call of a public handler of the active component of that type (its result is printed)
 ///   escape              the Escape key
 ///   wait SECONDS        simulated time passes
 ///   screen              prints what the screen shows
@@ -79,8 +79,7 @@ public static class Program
 				button.Click();
 				break;
 			case "call":
-				string arg = parts.Length > 2 ? string.Join(" ", parts.Skip(2)) : null;
-				string result = Describe(Call(parts[1], arg));
+				string result = Describe(Call(parts[1], parts.Skip(2).ToArray()));
 				Engine.Run(1f);
 				return result;
 			case "escape":
@@ -101,9 +100,9 @@ public static class Program
 			.Select(g => g.GetComponent<T>()).LastOrDefault(c => c != null);
 	}
 
-	/// <summary>Calls TYPE.METHOD on the active component of that type, with the argument converted to the parameter's type
+	/// <summary>Calls TYPE.METHOD on the active component of that type, with the arguments converted to the parameters' types
 	/// (a number, a string, or the name of an object whose component of that type is passed).</summary>
-	static object Call(string target, string arg)
+	static object Call(string target, string[] args)
 	{
 		int dot = target.LastIndexOf('.');
 		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
@@ -111,7 +110,7 @@ public static class Program
 		Component comp = Engine.Live().Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).LastOrDefault(c => c != null);
 		object instance = comp;
 		MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
 		if (m == null) throw new ArgumentException("No public " + method + " on " + typeName);
 		if (!m.IsStatic && comp == null)
 		{
@@ -120,29 +119,36 @@ public static class Program
 			instance = inst != null ? inst.GetValue(null) : instField != null ? instField.GetValue(null) : null;
 			if (instance == null) throw new ArgumentException("No active " + typeName);
 		}
-		object[] values = null;
-		if (arg != null)
+		ParameterInfo[] ps = m.GetParameters();
+		object[] values = new object[args.Length];
+		for (int i = 0; i < args.Length; i++)
 		{
-			Type p = m.GetParameters()[0].ParameterType;
+			Type p = ps[i].ParameterType;
 			if (typeof(UnityEngine.Object).IsAssignableFrom(p))
 			{
-				GameObject go = Engine.Live().LastOrDefault(g => g.activeInHierarchy && g.name == arg);
-				values = new object[] { p == typeof(GameObject) ? (object)go : go == null ? null : go.GetComponent(p) };
+				GameObject go = Engine.Live().LastOrDefault(g => g.activeInHierarchy && g.name == args[i]);
+				values[i] = p == typeof(GameObject) ? (object)go : go == null ? null : go.GetComponent(p);
 			}
-			else values = new[] { Convert.ChangeType(arg, p, CultureInfo.InvariantCulture) };
+			else values[i] = Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
 		}
 		object ret = m.Invoke(m.IsStatic ? null : instance, values);
 		return m.ReturnType == typeof(void) ? null : new[] { ret };
 	}
 
-	/// <summary>A returned value as text: a plain value as it is, an object as its public fields.</summary>
+	/// <summary>A returned value as text: a plain value as it is, a collection by its items, an object by its public fields.</summary>
 	static string Describe(object boxed)
 	{
-		if (boxed == null) return null;
-		object v = ((object[])boxed)[0];
-		if (v == null) return "= null";
-		if (v.GetType().IsPrimitive || v is string || v.GetType().IsEnum) return "= " + v;
-		return "= " + string.Join(", ", v.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + f.GetValue(v)));
+		return boxed == null ? null : "= " + Text(((object[])boxed)[0]);
+	}
+
+	static string Text(object v)
+	{
+		if (v == null) return "null";
+		if (v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v.ToString();
+		if (v is System.Collections.IDictionary d)
+			return "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => k + ": " + Text(d[k]))) + "}";
+		if (v is System.Collections.IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Select(Text)) + "]";
+		return string.Join(", ", v.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Text(f.GetValue(v))));
 	}
 
 	/// <summary>The active objects of the scene with their texts.</summary>
