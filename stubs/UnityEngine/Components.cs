@@ -85,8 +85,6 @@ namespace UnityEngine
 		internal float m_fTime;
 		public bool IsName(string name) { return m_strName == name || (m_strName != null && m_strName.EndsWith("." + name)); }
 		public float normalizedTime { get { return m_fTime; } }
-		public int shortNameHash { get { return Animator.StringToHash(m_strName ?? ""); } }
-		public float length { get { return 1f; } }
 	}
 	/// <summary>Keeps its parameters and the state last played.</summary>
 	public class Animator : Behaviour

@@ -62,7 +62,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
 		public static bool GetKey(KeyCode key) { return s_keysHeld.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
-		public static float GetAxis(string axisName) { return 0f; }
 
 		// The host's side.
 		public static void SetMouseButton(int button, bool pressed)
@@ -89,7 +88,6 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 720;
 		public static int height { get; set; } = 1280;
-		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout { get; set; }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 		public static bool fullScreen { get; set; } = true;
@@ -128,11 +126,9 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string persistentDataPath { get { return Path.GetDirectoryName(Path.GetFullPath(PlayerPrefs.FilePath)); } }
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string version { get { return "1.0"; } }
