@@ -151,6 +151,8 @@ public static class Program
 		return string.Join(", ", v.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Text(f.GetValue(v))));
 	}
 
+	const int LongList = 8;
+
 	/// <summary>The active objects of the scene with their texts.</summary>
 	public static string Screen()
 	{
@@ -168,11 +170,15 @@ public static class Program
 		Text text = go.GetComponent<Text>();
 		if (text != null && text.enabled) line.Append(" \"" + text.text + "\"");
 		Button button = go.GetComponent<Button>();
-		if (button != null) line.Append(button.interactable ? " [button]" : " [button, disabled]");
+		if (button != null) line.Append(button.interactable && button.enabled ? " [button]" : " [button, disabled]");
 		Image image = go.GetComponent<Image>();
-		if (image != null && image.sprite != null) line.Append(" <" + image.sprite.name + ">");
+		if (image != null && image.overrideSprite != null) line.Append(" <" + image.overrideSprite.name + ">");
 		sb.AppendLine(line.ToString());
-		foreach (Transform child in go.transform)
-			if (child.gameObject.activeSelf) Print(child.gameObject, depth + 1, sb);
+		// A long list (the map's levels) shows its first items and counts the rest.
+		List<Transform> children = go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+		bool bLong = children.Count > 2 * LongList;
+		foreach (Transform child in bLong ? children.Take(LongList) : children)
+			Print(child.gameObject, depth + 1, sb);
+		if (bLong) sb.AppendLine(new string(' ', depth * 2 + 2) + "... " + (children.Count - LongList) + " more");
 	}
 }

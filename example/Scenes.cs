@@ -17,6 +17,7 @@ public static class Scenes
 		switch (name)
 		{
 			case "LoginScene": LoginScene(); return true;
+			case "SelectLevelScene": SelectLevelScene(); return true;
 			default: return false;
 		}
 	}
@@ -54,6 +55,12 @@ public static class Scenes
 		return b;
 	}
 
+	/// <summary>A blank sprite, as an inspector field holds one.</summary>
+	public static Sprite BlankSprite(string name)
+	{
+		return Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+	}
+
 	static void Camera()
 	{
 		GameObject cam = Make("Main Camera", null, typeof(Camera));
@@ -73,9 +80,11 @@ public static class Scenes
 	{
 		Camera();
 		List<GameObject> roots = new List<GameObject>();
-		roots.Add(Make("DontDestroy", null, typeof(DontDestoryScript)));
+		GameObject keep = Make("DontDestroy", null, typeof(DontDestoryScript));
+		roots.Add(keep);
 		roots.Add(Make("AudioManager", null, typeof(AudioManager)));
-		roots.Add(Make("IabScript", null, typeof(IabScript)));
+		// The store lives on under the kept object, so a purchase from any scene gets its answer.
+		Make("IabScript", keep.transform, typeof(IabScript));
 
 		GameObject canvas = Canvas();
 		LoginSceneScript login = canvas.AddComponent<LoginSceneScript>();
@@ -88,5 +97,66 @@ public static class Scenes
 		roots.Add(canvas);
 
 		foreach (GameObject go in roots) go.SetActive(true);
+	}
+
+	/// <summary>The level map: the counters and buttons SelectLevelScript finds by name, and its inspector fields.</summary>
+	static void SelectLevelScene()
+	{
+		Camera();
+		GameObject canvas = Canvas();
+		SelectLevelScript map = canvas.AddComponent<SelectLevelScript>();
+		Transform c = canvas.transform;
+
+		RectTransform scroll = (RectTransform)Ui("Map", c, typeof(ScrollRect)).transform;
+		map.scrollContent = (RectTransform)Ui("Content", scroll).transform;
+		map.tempLevelsContainer = (RectTransform)Ui("TempLevels", map.scrollContent).transform;
+		for (int i = 0; i <= Config.MAX_LEVEL_COUNT; i++)
+		{
+			Button level = ButtonTo("Level_" + (i + 1), map.tempLevelsContainer, null);
+			((RectTransform)level.transform).anchoredPosition = new Vector2(i % 2 == 0 ? -120f : 120f, 100f + 150f * i);
+			Label("LevelText", level.transform, "");
+			GameObject stars = Ui("StarsContainer", level.transform);
+			for (int j = 1; j <= 3; j++) Ui("Star" + j, stars.transform, typeof(Image)).SetActive(false);
+		}
+		map.levelsContainer = (RectTransform)Ui("Levels", map.scrollContent).transform;
+		map.avatarsContainer = (RectTransform)Ui("Avatars", map.scrollContent).transform;
+		map.avatarPrefab = Resources.Load<GameObject>("prefabs/UI/Avatar");
+		map.selfAvatarRectTransform = (RectTransform)Instantiate(map.avatarPrefab, map.scrollContent, "SelfAvatar").transform;
+		map.currentLevelEffect = (RectTransform)Ui("CurrentLevelEffect", map.scrollContent).transform;
+		GameObject particle = Ui("NewLevelParticle", map.scrollContent, typeof(ParticleSystem));
+		particle.SetActive(false);
+		map.newLevelParticle = particle.GetComponent<ParticleSystem>();
+
+		Label("GemCountText", c, "");
+		ButtonTo("Button_gem", c, map.OnAddGemClicked, "+");
+		Label("HeartCountText", c, "");
+		Ui("InfinityLogo", c, typeof(Image));
+		Label("HeartCountDownText", c, "");
+		ButtonTo("Button_heart", c, map.OnRefillHeartClicked, "+");
+		Button message = ButtonTo("Button_message", c, map.OnMessageClicked, "Inbox");
+		Label("MessageCountText", Ui("MessageCount", message.transform, typeof(Image)).transform, "");
+		map.watchVideoGameObject = ButtonTo("Button_video", c, map.OnVideoClicked, "Watch a video").gameObject;
+		map.feedBackGameObject = ButtonTo("Button_feedback", c, map.OnFeedbackClicked, "Rate us").gameObject;
+		Button climb = ButtonTo("Button_climb", c, map.OnClimbClicked, "Climb");
+		map.m_trClimbButton = (RectTransform)climb.transform;
+		map.m_ClimbCountDownText = Label("ClimbCountDownText", climb.transform, "");
+
+		ButtonTo("Button_setting", c, map.OnSettingClicked, "Settings");
+		GameObject setting = Ui("SettingContainer", c, typeof(Animator));
+		ButtonTo("Button_info", setting.transform, map.OnInfoClicked, "Info");
+		ButtonTo("Button_music", setting.transform, map.OnMusicClicked, "Music");
+		ButtonTo("Button_sound", setting.transform, map.OnSoundClicked, "Sound");
+		map.musicOffSprite = BlankSprite("music_off");
+		map.soundOffSprite = BlankSprite("sound_off");
+
+		canvas.SetActive(true);
+	}
+
+	/// <summary>A scene copy of a prefab, named as the scene names it.</summary>
+	static GameObject Instantiate(GameObject prefab, Transform parent, string name)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(prefab, parent);
+		go.name = name;
+		return go;
 	}
 }

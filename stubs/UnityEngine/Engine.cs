@@ -331,6 +331,7 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, float> d in s_listDestroy.ToArray())
 				if (d.Value <= Time.time) { s_listDestroy.Remove(d); DestroyNow(d.Key); }
 			Input.EndFrame();
+			s_bJustLoaded = s_strPendingScene != null;
 			if (s_strPendingScene != null)
 			{
 				string scene = s_strPendingScene;
@@ -346,7 +347,10 @@ namespace UnityEngine
 			for (int i = 0; i < n && !QuitRequested; i++) Step();
 			DateTime until = DateTime.Now.AddSeconds(20);
 			while (WWW.Pending > 0 && DateTime.Now < until && !QuitRequested) { System.Threading.Thread.Sleep(10); Step(); }
+			// A scene built in the last frame gets its first frame (its Start) before the next input, as on a device.
+			if (s_bJustLoaded && !QuitRequested) Step();
 		}
+		static bool s_bJustLoaded;
 
 		internal static void LoadLevel(string name) { s_strPendingScene = name; }
 
@@ -460,6 +464,7 @@ namespace UnityEngine
 			if (v == null) return null;
 			Object o = v as Object;
 			if (o != null) { object m; return map.TryGetValue(o, out m) ? m : o; }
+			if (v is Events.UnityEvent) return ((Events.UnityEvent)v).Copy(x => { object m; return x != null && map.TryGetValue(x, out m) ? (Object)m : x; });
 			Type t = v.GetType();
 			if (t.IsPrimitive || t.IsEnum || v is string || t.IsValueType) return v;
 			if (v is Array)

@@ -10,13 +10,33 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	/// <summary>A call wired in the editor (a prefab's "m_PersistentCalls"): a method of an object, by name.</summary>
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object target;
+		public string method;
+	}
 	public class UnityEvent
 	{
 		readonly List<UnityAction> m_listeners = new List<UnityAction>();
+		[SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 		public void AddListener(UnityAction call) { m_listeners.Add(call); }
 		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
 		public void RemoveAllListeners() { m_listeners.Clear(); }
-		public void Invoke() { foreach (UnityAction a in m_listeners.ToArray()) a(); }
+		public void Invoke()
+		{
+			foreach (PersistentCall c in m_PersistentCalls.ToArray())
+				if (c.target != null) Engine.Call(c.target, c.method, null);
+			foreach (UnityAction a in m_listeners.ToArray()) a();
+		}
+		/// <summary>An instantiated copy keeps the wired calls, pointed at the copies, and none of the listeners added at run time.</summary>
+		internal UnityEvent Copy(Func<Object, Object> remap)
+		{
+			UnityEvent e = (UnityEvent)Activator.CreateInstance(GetType(), true);
+			foreach (PersistentCall c in m_PersistentCalls) e.m_PersistentCalls.Add(new PersistentCall { target = remap(c.target), method = c.method });
+			return e;
+		}
 	}
 	public class UnityEvent<T0>
 	{
