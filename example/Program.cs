@@ -6,12 +6,14 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
+using SODA;
 
 /// <summary>
 /// Plays Unity's part: builds the first scene, runs frames, builds each scene that LoadLevel names,
 /// and takes the player's input as typed lines:
 ///   click NAME          a click on the active button of that name (its onClick)
 ///   call TYPE.METHOD [ARGS]  a call of a public handler of the active component of that type (its result is printed)
+///   drag ROW COL ROW2 COL2  a drag on the board from a cell to its neighbour
 ///   escape              the Escape key
 ///   wait SECONDS        simulated time passes
 ///   screen              prints what the screen shows
@@ -82,6 +84,10 @@ public static class Program
 				string result = Describe(Call(parts[1], parts.Skip(2).ToArray()));
 				Engine.Run(1f);
 				return result;
+			case "drag":
+				int[] cells = parts.Skip(1).Select(int.Parse).ToArray();
+				Drag(cells[0], cells[1], cells[2], cells[3]);
+				break;
 			case "escape":
 				Input.PressKey(KeyCode.Escape);
 				Engine.Step();
@@ -92,6 +98,18 @@ public static class Program
 		}
 		Engine.Run(1f);
 		return null;
+	}
+
+	/// <summary>A press at the centre of a board cell, a move onto the neighbour's centre on a later frame, and a release.</summary>
+	public static void Drag(int row, int col, int row2, int col2)
+	{
+		Input.mousePosition = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(col, row));
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Input.mousePosition = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(col2, row2));
+		Engine.Step();
+		Input.SetMouseButton(0, false);
+		Engine.Step();
 	}
 
 	static T Find<T>(string name) where T : Component
@@ -153,6 +171,36 @@ public static class Program
 
 	const int LongList = 8;
 
+	/// <summary>The board by cell, top row first: the element's tag without "elem" (1..7, 1_4H, _5 ...), "." for none,
+	/// "#" off the board, and after "+" the first letters of the other layers there (c coc, i ice, j jam, b bear ...).</summary>
+	static void Board(TileMap map, int depth, StringBuilder sb)
+	{
+		string pad = new string(' ', depth * 2);
+		sb.AppendLine(pad + map.gameObject.name + " " + map.MapSize.x + "x" + map.MapSize.y + ", moves left " + LevelDataMapUtil.instance.m_nCurMoves
+			+ ", score " + LevelDataMapUtil.instance.m_nTotalScore);
+		if (map.m_bShowTipInfoFlag && map.m_tileMatch3Src != null && map.m_tileMatch3Des != null)
+			sb.AppendLine(pad + "  hint: " + map.m_tileMatch3Src.m_nRow + " " + map.m_tileMatch3Src.m_nCol + " " + map.m_tileMatch3Des.m_nRow + " " + map.m_tileMatch3Des.m_nCol);
+		int w = (int)map.MapSize.x, h = (int)map.MapSize.y;
+		for (int r = h - 1; r >= 0; r--)
+		{
+			StringBuilder row = new StringBuilder(pad + "  " + r + " |");
+			for (int c = 0; c < w; c++)
+			{
+				int key = w * r + c;
+				string cell = map.m_dictTileLayers.ContainsKey("meta") && map.m_dictTileLayers["meta"].Tiles[key] != null ? "#" : ".";
+				Tile elem = map.m_dictTileLayers["elem"].Tiles[key];
+				if (elem != null) cell = elem.m_strTag.StartsWith("elem") ? elem.m_strTag.Substring(4) : elem.m_strTag;
+				string marks = "";
+				foreach (KeyValuePair<string, TileLayer> layer in map.m_dictTileLayers)
+					if (layer.Key != "elem" && layer.Key != "dir" && layer.Key != "meta" && !layer.Key.StartsWith("guide") && layer.Value.Tiles[key] != null)
+						marks += layer.Key[0];
+				row.Append(" " + (cell + (marks.Length > 0 ? "+" + marks : "")).PadRight(5));
+			}
+			sb.AppendLine(row.ToString().TrimEnd());
+		}
+		sb.AppendLine(pad + "     " + string.Join("", Enumerable.Range(0, w).Select(c => " " + c.ToString().PadRight(5))).TrimEnd());
+	}
+
 	/// <summary>The active objects of the scene with their texts.</summary>
 	public static string Screen()
 	{
@@ -165,7 +213,10 @@ public static class Program
 
 	static void Print(GameObject go, int depth, StringBuilder sb)
 	{
-		if (go.hideFlags == HideFlags.HideInHierarchy) return;
+		// Objects with nothing to see or press under them (effects, cameras, services) are left out.
+		if (go.hideFlags == HideFlags.HideInHierarchy || go.GetComponentsInChildren<Graphic>().Length == 0 && go.GetComponentsInChildren<TileMap>().Length == 0) return;
+		TileMap map = go.GetComponent<TileMap>();
+		if (map != null) { Board(map, depth, sb); return; }
 		StringBuilder line = new StringBuilder(new string(' ', depth * 2) + go.name);
 		Text text = go.GetComponent<Text>();
 		if (text != null && text.enabled) line.Append(" \"" + text.text + "\"");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using SODA;
 
 /// <summary>
 /// Builds each scene with only the objects, components and bindings its scripts look up or bind.
@@ -18,6 +19,7 @@ public static class Scenes
 		{
 			case "LoginScene": LoginScene(); return true;
 			case "SelectLevelScene": SelectLevelScene(); return true;
+			case "GameScene": GameScene(); return true;
 			default: return false;
 		}
 	}
@@ -150,6 +152,68 @@ public static class Scenes
 		map.soundOffSprite = BlankSprite("sound_off");
 
 		canvas.SetActive(true);
+	}
+
+	/// <summary>The board: the level's tile maps under LevelDataMapUtil, and the canvas GameSceneUIScript finds by name.</summary>
+	static void GameScene()
+	{
+		Camera();
+		GameObject canvas = Canvas();
+		GameSceneUIScript ui = canvas.AddComponent<GameSceneUIScript>();
+		Transform c = canvas.transform;
+		ui.backImage = Ui("BackImage", c, typeof(Image)).GetComponent<Image>();
+		ui.tipImage = Ui("TipImage", c, typeof(Image)).GetComponent<Image>();
+		for (int i = 0; i < ui.m_tipSprites.Length; i++) ui.m_tipSprites[i] = BlankSprite("tip" + (i + 1));
+		Label("LevelTitle", c, "");
+		Label("MoveCount", c, "");
+		GameObject progress = Ui("backgroundprogress", c, typeof(Image));
+		Ui("Progress", progress.transform, typeof(Image));
+		GameObject stars = Ui("StarsContainer", progress.transform);
+		for (int i = 1; i <= 3; i++) Ui("Star" + i, stars.transform, typeof(Image), typeof(Animator));
+		Ui("TargetProgress", c, typeof(Image));
+		GameObject divides = Ui("DivideContainer", c);
+		for (int i = 1; i <= 2; i++) Ui("Divide" + i, Ui("DivideMark" + i, divides.transform).transform, typeof(Image)).SetActive(false);
+		foreach (Transform divide in divides.transform) divide.gameObject.SetActive(false);
+		ui.targetContainer = Ui("TargetContainer", c);
+		ui.gameTargetPrefab = Resources.Load<GameObject>("prefabs/UI/GameTarget");
+
+		ui.targetPreview = Ui("TargetPreview", c, typeof(Animator), typeof(TargetPreviewScript));
+		TargetPreviewScript preview = ui.targetPreview.GetComponent<TargetPreviewScript>();
+		preview.targetContainer = (RectTransform)Ui("Targets", ui.targetPreview.transform).transform;
+		preview.targetDescription = Label("TargetDescription", ui.targetPreview.transform, "");
+		preview.singleTargetPrefab = Resources.Load<RectTransform>("prefabs/UI/SingleTarget");
+		ui.targetPreview.SetActive(false);
+
+		ui.gameItemContainer = Ui("GameItems", c);
+		for (int i = 1; i <= Config.GAMEITEM_KEY.Length; i++)
+		{
+			Button item = ButtonTo("Button_item" + i, ui.gameItemContainer.transform, null);
+			Label("CountText", item.transform, "");
+			Ui("Particle", item.transform, typeof(ParticleSystem)).SetActive(false);
+		}
+		ui.useItemGrayImage = Ui("UseItemGray", c, typeof(Image)).GetComponent<Image>();
+		ui.useItemGrayImage.gameObject.SetActive(false);
+
+		ButtonTo("Button_setting", c, ui.OnSettingClicked, "Settings");
+		GameObject setting = Ui("SettingContainer", c, typeof(Animator));
+		ButtonTo("Button_quit", setting.transform, ui.OnQuitClicked, "Quit");
+		ui.musicBtnGameObject = ButtonTo("Button_music", setting.transform, ui.OnMusicClicked, "Music").gameObject;
+		ui.soundBtnGameObject = ButtonTo("Button_sound", setting.transform, ui.OnSoundClicked, "Sound").gameObject;
+		ui.musicOffSprite = BlankSprite("music_off");
+		ui.soundOffSprite = BlankSprite("sound_off");
+		ui.loadingUI = Ui("LoadingUI", c, typeof(Image));
+		Label("Text", ui.loadingUI.transform, "Loading...");
+
+		GameObject board = Make("Board", null, typeof(LevelDataMapUtil));
+		LevelDataMapUtil util = board.GetComponent<LevelDataMapUtil>();
+		string[] cells = { "back1_1", "back1_2", "back1_3", "back1_4", "back2_1", "back2_2", "back2_3", "back2_4",
+			"back2x_1", "back2x_2", "back3_1", "back3_2", "back3_3", "back3_4", "block1", "block2" };
+		for (int i = 0; i < cells.Length; i++) util.m_cellMapSprites[i] = BlankSprite(cells[i]);
+		for (int i = 0; i < util.m_jamCellSprites.Length; i++) util.m_jamCellSprites[i] = BlankSprite((i + 1).ToString("00"));
+		Make("Tile Map", board.transform, typeof(TileMap)).SetActive(false);
+
+		canvas.SetActive(true);
+		board.SetActive(true);
 	}
 
 	/// <summary>A scene copy of a prefab, named as the scene names it.</summary>

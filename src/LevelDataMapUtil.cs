@@ -2023,6 +2023,7 @@ public class LevelDataMapUtil : MonoBehaviour
 				m_targetInfoList[i].collectCount += collectOffset;
 				
 				m_targetInfoList[i].targetCount += maxOffset;
+				m_GameSceneUI.SetCollectedCount(strCurKey, m_targetInfoList[i].collectCount, m_targetInfoList[i].targetCount);
 				break;
 			}
 		}

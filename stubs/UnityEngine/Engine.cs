@@ -45,6 +45,7 @@ namespace UnityEngine
 		/// <summary>Forgets every object and timer, for a fresh start in the same process.</summary>
 		public static void Reset()
 		{
+			s_bLoading = false;
 			if (Resetting != null) Resetting();
 			foreach (GameObject go in s_listObjects.ToArray()) if (!go.m_bDestroyed && go.transform.parent == null) DestroyNow(go);
 			s_listObjects.Clear(); s_listCoroutines.Clear(); s_listDestroy.Clear(); s_listInvokes.Clear(); s_listFrameActions.Clear();
@@ -336,6 +337,7 @@ namespace UnityEngine
 			{
 				string scene = s_strPendingScene;
 				s_strPendingScene = null;
+				s_bLoading = true;
 				BuildScene(scene);
 			}
 		}
@@ -354,6 +356,7 @@ namespace UnityEngine
 
 		internal static void LoadLevel(string name) { s_strPendingScene = name; }
 
+		static bool s_bLoading;
 		/// <summary>Destroys every object not kept by DontDestroyOnLoad, builds the named scene, then tells the kept behaviours.</summary>
 		public static void BuildScene(string name)
 		{
@@ -370,8 +373,10 @@ namespace UnityEngine
 			bool bBuilt = SceneBuilder != null && SceneBuilder(name);
 			if (!bBuilt) Debug.LogWarning("Scene '" + name + "' has no builder yet");
 			int index = Scenes.IndexOf(name);
-			foreach (MonoBehaviour b in kept)
-				if (!b.m_bDestroyed && b.isActiveAndEnabled) Message(b, "OnLevelWasLoaded", index);
+			// After a load (not for the first scene), the kept behaviours and the new scene's all hear of it.
+			if (s_bLoading)
+				foreach (MonoBehaviour b in kept.Concat(Running().Except(kept)).ToList())
+					if (!b.m_bDestroyed && b.isActiveAndEnabled) Message(b, "OnLevelWasLoaded", index);
 			SceneManagement.SceneManager.RaiseLoaded(name, index);
 		}
 

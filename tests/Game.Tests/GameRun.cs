@@ -57,6 +57,7 @@ public class GameRun : IDisposable
 	/// <summary>Boots the first scene and lets a second pass.</summary>
 	public void Start()
 	{
+		Engine.Reset();
 		FreshProcess();
 		Program.Boot();
 		Engine.Run(1f);
@@ -103,6 +104,45 @@ public class GameRun : IDisposable
 	{
 		Start();
 		Click("Button_guest");
+	}
+
+	/// <summary>Starts a level from the map as a player who passed the ones before it, with lives counted by time,
+	/// and waits through the preview (and the guide's first panel, on a guide level).</summary>
+	public void PlayLevel(int level, int lives = 5)
+	{
+		Start();
+		for (int i = 1; i < level; i++) DBHandler.instance.SaveLevelScore(i, 5000);
+		SetLives(lives);
+		Click("Button_guest");
+		DBHandler.instance.dailyReward = true;
+		Click("Level_" + level + "(Clone)");
+		Click("Button_start");
+		Assert.True(RunUntil(() => BoardReady() || Find("GuidInfoPanel(Clone)") != null, 20f));
+		if (Find("GuidInfoPanel(Clone)") != null) Click("Button_guide");
+		Assert.True(RunUntil(BoardReady, 20f));
+	}
+
+	/// <summary>The board waits for a move: running, settled, and out of the guide.</summary>
+	public static bool BoardReady()
+	{
+		SODA.TileMap map = LevelDataMapUtil.instance == null ? null : LevelDataMapUtil.instance.m_curTileMap;
+		return map != null && map.m_enumGameStatus == SODA.enumGameStatus.STATUS_RUNNING && map.m_bGridStableFlag && map.m_fStableTime > 0.3f && !map.m_bGuidTime
+			&& PopPanel.popPanels.Count == 0 && (Util.isNeedGuideInfo(RamData.level) || LevelDataMapUtil.instance.m_fPlayingTime >= 2f);
+	}
+
+	/// <summary>Runs frames until the condition holds, or the simulated seconds pass; whether it held.</summary>
+	public static bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0; t < seconds && !condition(); t += 0.5f) Engine.Run(0.5f);
+		return condition();
+	}
+
+	/// <summary>A move the board offers (the game's own possible-match search), dragged.</summary>
+	public static void AnyMove()
+	{
+		SODA.Tile a, b;
+		Assert.True(SODA.SwapCookieUtil.isMatch3Enable(out a, out b, false));
+		Program.Drag(a.m_nRow, a.m_nCol, b.m_nRow, b.m_nCol);
 	}
 
 	/// <summary>The active object of that name (the last one made), or null.</summary>
