@@ -105,7 +105,7 @@ public class MapTests
 			DBHandler.instance.dailyReward = true;
 			run.Click("Level_1(Clone)");
 			Assert.Equal("Level 1", GameRun.Text("LevelTitle"));
-			Assert.Equal("Spread the jam everywhere!", GameRun.Text("TargetDescription"));
+			Assert.Equal("Remove the chocolates!", GameRun.Text("TargetDescription"));
 			Assert.NotNull(GameRun.Find("NotLogin"));
 			run.Click("Button_start");
 			Assert.Equal(2, DBHandler.instance.GetLifeInfo().lifeCount);
