@@ -119,4 +119,112 @@ public class GameTests
 			Assert.NotNull(GameRun.Find("RefillHeartPanel(Clone)"));
 		}
 	}
+
+	/// <summary>Puts a tile of the tag in a cell the way the level loader does, replacing what was there.</summary>
+	static void Set(int row, int col, string tag)
+	{
+		int key = (int)Map.MapSize.x * row + col;
+		TileLayer elem = Map.m_dictTileLayers["elem"];
+		if (elem.Tiles[key] != null) Object.Destroy(elem.Tiles[key].gameObject);
+		Tile t = SodaUtil.getTileByTag(tag);
+		t.m_nRow = row;
+		t.m_nCol = col;
+		t.m_dirTag = Map.m_dictTileLayers["dir"].Tiles[key].m_dirTag;
+		t.m_enumPropType = tag.Contains("_4H") ? enumPROPTYPE.PropType_4H : tag.Contains("_4V") ? enumPROPTYPE.PropType_4V : tag == "elem_5" ? enumPROPTYPE.PropType_5 : enumPROPTYPE.PropType_NULL;
+		t.gameObject.transform.position = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(col, row));
+		elem.Tiles[key] = t;
+	}
+
+	static bool Has(System.Func<string, bool> tag)
+	{
+		return Enumerable.Range(0, 81).Any(k => Map.m_dictTileLayers["elem"].Tiles[k] != null && tag(Map.m_dictTileLayers["elem"].Tiles[k].m_strTag));
+	}
+
+	[Theory]
+	[InlineData("0 0,0 1,0 3,1 2", "1 2 0 2", "_4")]
+	[InlineData("0 0,0 1,0 3,0 4,1 2", "1 2 0 2", "elem_5")]
+	[InlineData("0 0,0 1,1 2,2 2,0 3", "0 3 0 2", "_T")]
+	[InlineData("0 0,0 1,1 0,1 2", "1 2 1 1", "_fish")]
+	public void MatchShapesMakeTheirSpecials(string cells, string drag, string special)
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.PlayLevel(2);
+			foreach (string cell in cells.Split(','))
+				Set(int.Parse(cell.Split(' ')[0]), int.Parse(cell.Split(' ')[1]), "elem6");
+			Assert.False(Has(t => t.Contains(special)));
+			Program.Command("drag " + drag);
+			Assert.True(Has(t => t.Contains(special)));
+		}
+	}
+
+	[Fact]
+	public void ColourBombSwappedClearsThatColour()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.PlayLevel(2);
+			Set(0, 0, "elem_5");
+			Assert.Equal("elem3", Tag(0, 1));
+			Program.Drag(0, 0, 0, 1);
+			Engine.Run(0.5f);
+			Assert.NotNull(Object.FindObjectOfType<LightningBolt>());
+			Assert.True(GameRun.RunUntil(() => Tag(0, 0) != "elem_5" && LevelDataMapUtil.instance.m_nTotalScore > 0, 10f));
+		}
+	}
+
+	[Fact]
+	public void TwoStripedSpecialsSwappedCombine()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.PlayLevel(2);
+			Set(0, 0, "elem6_4H");
+			Set(0, 1, "elem7_4V");
+			Program.Command("drag 0 0 0 1");
+			Assert.Equal("19", GameRun.Text("MoveCount"));
+			Assert.False(Has(t => t == "elem6_4H" || t == "elem7_4V"));
+		}
+	}
+
+	[Fact]
+	public void FacebookPlayersWinIsSentToTheServer()
+	{
+		using (GameRun run = new GameRun("1001"))
+		{
+			run.Start();
+			run.Click("Button_facebook");
+			DBHandler.instance.dailyReward = true;
+			run.Click("Level_1(Clone)");
+			run.Click("Button_start");
+			Assert.True(GameRun.RunUntil(() => GameRun.Find("GuidInfoPanel(Clone)") != null, 20f));
+			run.Click("Button_guide");
+			Assert.True(GameRun.RunUntil(GameRun.BoardReady, 20f));
+			Program.Command("drag 3 4 4 4");
+			Assert.True(GameRun.RunUntil(() => GameRun.Find("LevelCompletePanel(Clone)") != null, 60f));
+			int status;
+			string answer = GameRun.Server.Answer("/update?friend=1", "data=" + Rc4Helper.EncodeRC4("{\"friends\":[\"1001\"]}"), out status);
+			Assert.Contains(DBHandler.instance.GetScore(1).ToString(), Rc4Helper.DecodeRC4(answer));
+		}
+	}
+
+	[Fact]
+	public void EveryShippedLevelHasItsRowsAndLanguageKeysRead()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Start();
+			for (int level = 1; level <= 3; level++)
+			{
+				Assert.NotNull(Resources.Load("levels/" + Util.getLevelNamesByLevelID(level)));
+				Assert.NotNull(LevelDropParamLoader.getInstance().getDropParamByLevelID(level));
+				Assert.Single(LevelTargetInfoLoader.getInstance().getLevelTargetParams(level));
+				Assert.Equal(1, SubLevelTargetParamLoader.getInstance().getSubLevelTargetParam(level, 1).nSubLevelIndex);
+			}
+			I18N i18n = new GameObject("I18N").AddComponent<I18N>();
+			Engine.Run(0.1f);
+			Assert.Equal("Retry", i18n.LocaledString("retry"));
+			Assert.Equal("", i18n.LocaledString("missing"));
+		}
+	}
 }
