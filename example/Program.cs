@@ -192,7 +192,8 @@ public static class Program
 				if (elem != null) cell = elem.m_strTag.StartsWith("elem") ? elem.m_strTag.Substring(4) : elem.m_strTag;
 				string marks = "";
 				foreach (KeyValuePair<string, TileLayer> layer in map.m_dictTileLayers)
-					if (layer.Key != "elem" && layer.Key != "dir" && layer.Key != "meta" && !layer.Key.StartsWith("guide") && layer.Value.Tiles[key] != null)
+					if (layer.Key != "elem" && layer.Key != "dir" && layer.Key != "meta" && layer.Value.Tiles[key] != null
+						&& (!layer.Key.StartsWith("guide") || layer.Value.Tiles[key].gameObject.activeSelf))
 						marks += layer.Key[0];
 				row.Append(" " + (cell + (marks.Length > 0 ? "+" + marks : "")).PadRight(5));
 			}

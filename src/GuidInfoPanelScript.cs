@@ -211,6 +211,12 @@ public class GuidInfoPanelScript : MonoBehaviour
 			else
 			{
 				tmpIdMap.m_bGuidTime = false ;
+				// A level that ships guide masks then shows its first move: the masks and the hand.
+				if( LevelDataMapUtil.instance.m_mapGuideMaskTiles.Count > 0 )
+				{
+					LevelDataMapUtil.instance.initGuideMaskLayer( 1 );
+					tmpIdMap.delayShowGuide2Info( 0.2f, 1 );
+				}
 			}
 		}
 		else

@@ -87,9 +87,32 @@ namespace UnityEngine
 		public float normalizedTime { get { return m_fTime; } }
 	}
 	/// <summary>Keeps its parameters and the state last played.</summary>
+	/// <summary>An event of an animation clip: at its time the named method of the object's scripts runs with the string.</summary>
+	[Serializable]
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public string stringParameter;
+	}
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
+		/// <summary>The events of the clip the animator plays from when it is enabled (a prefab's "m_Events").</summary>
+		[SerializeField] internal List<AnimationEvent> m_Events = new List<AnimationEvent>();
+		float m_fPlayingSince = -1f;
+		int m_nNextEvent;
+		/// <summary>Fires the events whose time has come; switched off, the clip starts again when it is back on.</summary>
+		internal void Tick()
+		{
+			if (!isActiveAndEnabled) { m_fPlayingSince = -1f; return; }
+			if (m_fPlayingSince < 0f) { m_fPlayingSince = Time.time; m_nNextEvent = 0; }
+			while (m_nNextEvent < m_Events.Count && Time.time - m_fPlayingSince >= m_Events[m_nNextEvent].time)
+			{
+				AnimationEvent e = m_Events[m_nNextEvent++];
+				gameObject.SendMessage(e.functionName, e.stringParameter);
+			}
+		}
 		string m_strState;
 		float m_fStateStart;
 		public float speed { get; set; } = 1f;

@@ -326,6 +326,9 @@ namespace UnityEngine
 			Each(Running().Where(b => b.m_bStarted), "Update");
 			RunInvokes();
 			RunCoroutines(false);
+			foreach (GameObject go in s_listObjects.ToArray())
+				foreach (Animator a in go.m_listComponents.OfType<Animator>().ToArray())
+					if (a.m_Events.Count > 0 && !a.m_bDestroyed) a.Tick();
 			Each(Running().Where(b => b.m_bStarted), "LateUpdate");
 			RunCoroutines(true);
 			foreach (Action a in s_listFrameActions.ToArray()) { s_listFrameActions.Remove(a); try { a(); } catch (Exception e) { Log(e); } }

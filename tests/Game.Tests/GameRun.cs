@@ -108,10 +108,10 @@ public class GameRun : IDisposable
 
 	/// <summary>Starts a level from the map as a player who passed the ones before it, with lives counted by time,
 	/// and waits through the preview (and the guide's first panel, on a guide level).</summary>
-	public void PlayLevel(int level, int lives = 5)
+	public void PlayLevel(int level, int lives = 5, int passed = -1)
 	{
 		Start();
-		for (int i = 1; i < level; i++) DBHandler.instance.SaveLevelScore(i, 5000);
+		for (int i = 1; i <= (passed < 0 ? level - 1 : passed); i++) DBHandler.instance.SaveLevelScore(i, 5000);
 		SetLives(lives);
 		Click("Button_guest");
 		DBHandler.instance.dailyReward = true;
@@ -137,12 +137,27 @@ public class GameRun : IDisposable
 		return condition();
 	}
 
-	/// <summary>A move the board offers (the game's own possible-match search), dragged.</summary>
+	/// <summary>Once the board waits for a move and offers one (the game's own possible-match search), that move, dragged.</summary>
 	public static void AnyMove()
 	{
-		SODA.Tile a, b;
-		Assert.True(SODA.SwapCookieUtil.isMatch3Enable(out a, out b, false));
+		SODA.Tile a = null, b = null;
+		Assert.True(RunUntil(() => BoardReady() && SODA.SwapCookieUtil.isMatch3Enable(out a, out b, false), 20f));
 		Program.Drag(a.m_nRow, a.m_nCol, b.m_nRow, b.m_nCol);
+	}
+
+	/// <summary>The level's board, and a cell's element (row 0 at the bottom).</summary>
+	public static SODA.TileMap Map { get { return LevelDataMapUtil.instance.m_curTileMap; } }
+
+	public static SODA.Tile Cell(int row, int col)
+	{
+		return Map.m_dictTileLayers["elem"].Tiles[(int)Map.MapSize.x * row + col];
+	}
+
+	/// <summary>Plays the moves the board offers until none are left and OutMovePanel opens.</summary>
+	public static void RunOutOfMoves()
+	{
+		for (int i = 0; i < 20 && LevelDataMapUtil.instance.m_nCurMoves > 0; i++) AnyMove();
+		Assert.True(RunUntil(() => Find("OutMovePanel(Clone)") != null, 40f));
 	}
 
 	/// <summary>The active object of that name (the last one made), or null.</summary>

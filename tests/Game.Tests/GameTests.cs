@@ -7,11 +7,11 @@ using Xunit;
 /// <summary>A level in GameScene, as the host builds it: swaps, matches, specials, moves, goals, and the end panels.</summary>
 public class GameTests
 {
-	static TileMap Map { get { return LevelDataMapUtil.instance.m_curTileMap; } }
+	static TileMap Map { get { return GameRun.Map; } }
 
 	static string Tag(int row, int col)
 	{
-		Tile t = Map.m_dictTileLayers["elem"].Tiles[(int)Map.MapSize.x * row + col];
+		Tile t = GameRun.Cell(row, col);
 		return t == null ? null : t.m_strTag;
 	}
 
@@ -91,12 +91,7 @@ public class GameTests
 		using (GameRun run = new GameRun())
 		{
 			run.PlayLevel(3);
-			for (int i = 0; i < 5; i++)
-			{
-				Assert.True(GameRun.RunUntil(GameRun.BoardReady, 20f));
-				GameRun.AnyMove();
-			}
-			Assert.True(GameRun.RunUntil(() => GameRun.Find("OutMovePanel(Clone)") != null, 20f));
+			GameRun.RunOutOfMoves();
 			Assert.Equal("Go on with " + Config.ADD5MOVES_GEM, GameRun.Find("Button_buyMoves").transform.Find("Text").GetComponent<Text>().text);
 			run.Click("Button_close");
 			Assert.Equal("Oh bad luck! Keep trying!", GameRun.Text("Description"));

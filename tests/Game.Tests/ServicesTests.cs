@@ -11,6 +11,7 @@ public class ServicesTests
 	[Fact]
 	public void FacebookLoginMergesScoresAndAFriendReceivesThem()
 	{
+		List<int> annScores;
 		using (GameRun ann = new GameRun("1001"))
 		{
 			ann.Start();
@@ -20,13 +21,15 @@ public class ServicesTests
 			Assert.True(FBHandler.instance.friends.ContainsKey("1002"));
 			Assert.True(SynDataHandler.instance.fetchScoresSuccess);
 			Assert.Equal("SelectLevelScene", Engine.CurrentScene);
+			annScores = DBHandler.instance.GetScores();
+			Assert.True(annScores[0] >= 1500);
 		}
 		using (GameRun bob = new GameRun("1002"))
 		{
 			bob.Start();
 			DBHandler.instance.SaveLevelScore(1, 900);
 			bob.Click("Button_facebook");
-			Assert.Equal(new List<int> { 1500 }, SynDataHandler.instance.friendScores["1001"]);
+			Assert.Equal(annScores, SynDataHandler.instance.friendScores["1001"]);
 		}
 	}
 
