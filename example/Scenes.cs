@@ -20,6 +20,7 @@ public static class Scenes
 			case "LoginScene": LoginScene(); return true;
 			case "SelectLevelScene": SelectLevelScene(); return true;
 			case "GameScene": GameScene(); return true;
+			case "ClimbScene": ClimbScene(); return true;
 			default: return false;
 		}
 	}
@@ -61,6 +62,17 @@ public static class Scenes
 	public static Sprite BlankSprite(string name)
 	{
 		return Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+	}
+
+	/// <summary>The gem and life counters the map and the climb find by name, with their shop and refill buttons.</summary>
+	static void Counters(Transform c, UnityEngine.Events.UnityAction onGem, UnityEngine.Events.UnityAction onHeart)
+	{
+		Label("GemCountText", c, "");
+		ButtonTo("Button_gem", c, onGem, "+");
+		Label("HeartCountText", c, "");
+		Ui("InfinityLogo", c, typeof(Image));
+		Label("HeartCountDownText", c, "");
+		ButtonTo("Button_heart", c, onHeart, "+");
 	}
 
 	static void Camera()
@@ -129,12 +141,7 @@ public static class Scenes
 		particle.SetActive(false);
 		map.newLevelParticle = particle.GetComponent<ParticleSystem>();
 
-		Label("GemCountText", c, "");
-		ButtonTo("Button_gem", c, map.OnAddGemClicked, "+");
-		Label("HeartCountText", c, "");
-		Ui("InfinityLogo", c, typeof(Image));
-		Label("HeartCountDownText", c, "");
-		ButtonTo("Button_heart", c, map.OnRefillHeartClicked, "+");
+		Counters(c, map.OnAddGemClicked, map.OnRefillHeartClicked);
 		Button message = ButtonTo("Button_message", c, map.OnMessageClicked, "Inbox");
 		Label("MessageCountText", Ui("MessageCount", message.transform, typeof(Image)).transform, "");
 		map.watchVideoGameObject = ButtonTo("Button_video", c, map.OnVideoClicked, "Watch a video").gameObject;
@@ -214,6 +221,27 @@ public static class Scenes
 
 		canvas.SetActive(true);
 		board.SetActive(true);
+	}
+
+	/// <summary>The climb: its five stages under LevelContainer, and the counters ClimbSceneScript finds by name.</summary>
+	static void ClimbScene()
+	{
+		Camera();
+		GameObject canvas = Canvas();
+		ClimbSceneScript climb = canvas.AddComponent<ClimbSceneScript>();
+		Transform c = canvas.transform;
+		GameObject stages = Ui("LevelContainer", c);
+		for (int i = 1; i <= 5; i++)
+		{
+			Button stage = ButtonTo("Stage" + i, stages.transform, null);
+			((RectTransform)stage.transform).anchoredPosition = new Vector2(0f, 150f * i);
+			Ui("pass", stage.transform, typeof(Image));
+			Label("LevelText", stage.transform, i.ToString());
+		}
+		climb.currentLevelEffect = (RectTransform)Ui("CurrentLevelEffect", c).transform;
+		Counters(c, climb.OnAddGemClicked, climb.OnRefillHeartClicked);
+		ButtonTo("Button_back", c, climb.OnBackBtnClicked, "Back");
+		canvas.SetActive(true);
 	}
 
 	/// <summary>A scene copy of a prefab, named as the scene names it.</summary>
