@@ -153,6 +153,12 @@ public class GameRun : IDisposable
 		return Map.m_dictTileLayers["elem"].Tiles[(int)Map.MapSize.x * row + col];
 	}
 
+	/// <summary>The elements on the board, cell by cell, leaving out the empty cells.</summary>
+	public static IEnumerable<SODA.Tile> Elements()
+	{
+		return Map.m_dictTileLayers["elem"].Tiles.Where(t => t != null);
+	}
+
 	/// <summary>Plays the moves the board offers until none are left and OutMovePanel opens.</summary>
 	public static void RunOutOfMoves()
 	{

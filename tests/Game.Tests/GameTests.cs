@@ -17,7 +17,7 @@ public class GameTests
 
 	static bool Full()
 	{
-		return Enumerable.Range(0, 81).All(k => Map.m_dictTileLayers["elem"].Tiles[k] != null);
+		return GameRun.Elements().Count() == 81;
 	}
 
 	[Fact]
@@ -132,7 +132,7 @@ public class GameTests
 
 	static bool Has(System.Func<string, bool> tag)
 	{
-		return Enumerable.Range(0, 81).Any(k => Map.m_dictTileLayers["elem"].Tiles[k] != null && tag(Map.m_dictTileLayers["elem"].Tiles[k].m_strTag));
+		return GameRun.Elements().Any(t => tag(t.m_strTag));
 	}
 
 	[Theory]

@@ -12,7 +12,7 @@ public class InLevelTests
 
 	static List<Tile> Where(System.Func<Tile, bool> which)
 	{
-		return Enumerable.Range(0, 81).Select(k => Map.m_dictTileLayers["elem"].Tiles[k]).Where(t => t != null && which(t)).ToList();
+		return GameRun.Elements().Where(which).ToList();
 	}
 
 	/// <summary>Lollipop 1 takes the cell, 2 its row and column, 3 every cookie of its kind; each spends one and no move.</summary>
