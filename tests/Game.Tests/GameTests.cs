@@ -153,6 +153,38 @@ public class GameTests
 		}
 	}
 
+	/// <summary>Lines up elem6 at the three cells, the last one beside its place, and drags it in; what the game printed.</summary>
+	static string MatchSix(int row, int col, int row2, int col2, int row3, int col3, int toRow, int toCol)
+	{
+		Set(row, col, "elem6");
+		Set(row2, col2, "elem6");
+		Set(row3, col3, "elem6");
+		return GameRun.Printed(() => { Program.Drag(row3, col3, toRow, toCol); GameRun.RunUntil(GameRun.BoardReady, 10f); });
+	}
+
+	[Fact]
+	public void ChocolateLeftAloneGrowsAndIsCountedWhenCleared()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.PlayLevel(1);
+			TargetInfo goal = LevelDataMapUtil.instance.m_targetInfoList[0];
+			Tile[] coc = Map.m_dictTileLayers["coc"].Tiles;
+			UnityEngine.Random.InitState(1);
+			Program.Command("drag 3 4 3 3");
+			Assert.True(GameRun.RunUntil(GameRun.BoardReady, 10f));
+			Assert.Equal("coc1", coc[2 * 9 + 3].m_strTag);
+			Assert.Equal(1, goal.targetCount - goal.collectCount);
+			Assert.DoesNotContain("Exception", MatchSix(8, 0, 8, 1, 7, 2, 8, 2));
+			Assert.Equal("coc2", coc[2 * 9 + 3].m_strTag);
+			Assert.Equal("coc1", coc[2 * 9 + 2].m_strTag);
+			Assert.Equal(2, goal.targetCount - goal.collectCount);
+			MatchSix(3, 2, 4, 2, 5, 1, 5, 2);
+			Assert.Null(coc[2 * 9 + 2]);
+			Assert.Equal(1, goal.targetCount - goal.collectCount);
+		}
+	}
+
 	[Fact]
 	public void ColourBombSwappedClearsThatColour()
 	{
