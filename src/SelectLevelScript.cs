@@ -104,6 +104,7 @@ public class SelectLevelScript : MonoBehaviour
 		mMessageCountText.transform.parent.gameObject.SetActive(FBHandler.instance.messages.Count == 0 ? false : true);
 		mMessageCountText.text = FBHandler.instance.messages.Count + "";
 		watchVideoGameObject.SetActive(DBHandler.instance.CanWatchVideo() && AdManager.instance.rewardVideoLoaded);
+		feedBackGameObject.SetActive(DBHandler.instance.ShowFeedbackBtn());
 		if (DBHandler.instance.CanWatchVideo() && !AdManager.instance.rewardVideoLoaded)
 		{
 			AdManager.instance.RequestRewardBasedVideo();
@@ -593,6 +594,9 @@ public class SelectLevelScript : MonoBehaviour
 	public void OnSynScoreSuccessNotifictation()
 	{
 		RamData.enterSelectLevel = EnterSelectLevel.None;
+		// The open panel goes with the scene, so the reloaded map must not think it still shows.
+		PopPanel.mPopPanels.Clear();
+		PopPanel.m_strCurPopPanelName = string.Empty;
 		// Reloads the whole scene with None as the entry mode, so the map rebuilds without
 		// replaying any animation.
 		Application.LoadLevel("SelectLevelScene");
@@ -611,10 +615,13 @@ public class SelectLevelScript : MonoBehaviour
 
 	public void OnFeedbackRewardNotifycation()
 	{
+		feedBackGameObject.SetActive(DBHandler.instance.ShowFeedbackBtn());
 	}
 
 	public void OnRatedNotifycation()
 	{
+		mGemCountText.text = DBHandler.instance.GetGemCount() + "";
+		feedBackGameObject.SetActive(DBHandler.instance.ShowFeedbackBtn());
 	}
 
 	void OnLevelClicked(Button sender)

@@ -243,21 +243,43 @@ public class MapTests
 	}
 
 	[Fact]
-	public void RateGivesGemsWhenRateBonusSaysSoAndOpensTheStoreOnce()
+	public void RateButtonAfterTenLevelsGivesGemsOpensTheStoreOnceAndGoes()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.OpenMap();
+			Assert.Null(GameRun.Find("Button_feedback"));
+			run.Start();
+			for (int i = 1; i <= 10; i++) DBHandler.instance.SaveLevelScore(i, 5000);
+			run.Click("Button_guest");
 			DBHandler.instance.rateBonus = 2;
 			run.Click("Button_feedback");
 			string printed = GameRun.Printed(() => run.Click("Button_rate"));
 			Assert.Contains("market://details?id=APP_PACKAGE_ID", printed);
 			Assert.True(DBHandler.instance.rated);
 			Assert.Equal(20 + Config.RATE_BONUS_GEM, DBHandler.instance.GetGemCount());
-			run.Click("Button_feedback");
+			Assert.Equal((20 + Config.RATE_BONUS_GEM).ToString(), GameRun.Text("GemCountText"));
+			Assert.Null(GameRun.Find("Button_feedback"));
+			RatePanelScript.CreateAndShow(GameRun.Find("Canvas").transform);
 			printed = GameRun.Printed(() => run.Click("Button_rate"));
 			Assert.DoesNotContain("market://", printed);
 			Assert.Equal(20 + Config.RATE_BONUS_GEM, DBHandler.instance.GetGemCount());
+		}
+	}
+
+	[Fact]
+	public void LoginFromTheTopListReloadsTheMapAndPanelsOpenAgain()
+	{
+		using (GameRun run = new GameRun("1001"))
+		{
+			run.OpenMap();
+			DBHandler.instance.dailyReward = true;
+			run.Click("Level_1(Clone)");
+			run.Click("FBLoginButton");
+			Assert.True(FB.IsLoggedIn);
+			Assert.Null(GameRun.Find("StartPanel(Clone)"));
+			run.Click("Level_1(Clone)");
+			Assert.NotNull(GameRun.Find("StartPanel(Clone)"));
 		}
 	}
 
