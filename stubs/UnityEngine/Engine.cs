@@ -216,16 +216,10 @@ namespace UnityEngine
 			if (wait == null) return true;
 			WaitForSeconds w = wait as WaitForSeconds;
 			if (w != null) return Time.time >= w.m_fUntil;
-			WaitForSecondsRealtime wr = wait as WaitForSecondsRealtime;
-			if (wr != null) return Time.realtimeSinceStartup >= wr.m_fUntil;
 			Coroutine c = wait as Coroutine;
 			if (c != null) return c.m_bDone;
-			CustomYieldInstruction cy = wait as CustomYieldInstruction;
-			if (cy != null) return !cy.keepWaiting;
 			WWW www = wait as WWW;
 			if (www != null) return www.isDone;
-			AsyncOperation op = wait as AsyncOperation;
-			if (op != null) return op.isDone;
 			return true;
 		}
 		static void Advance(Coroutine co)
@@ -247,19 +241,16 @@ namespace UnityEngine
 				if (y is IEnumerator) { co.m_stack.Push((IEnumerator)y); continue; }
 				WaitForSeconds ws = y as WaitForSeconds;
 				if (ws != null) ws.m_fUntil = Time.time + ws.m_fSeconds;
-				WaitForSecondsRealtime wr = y as WaitForSecondsRealtime;
-				if (wr != null) wr.m_fUntil = Time.realtimeSinceStartup + wr.m_fSeconds;
 				co.m_wait = y;
 				return;
 			}
 			s_listCoroutines.Remove(co);
 		}
-		static void RunCoroutines(bool bEndOfFrame)
+		static void RunCoroutines()
 		{
 			foreach (Coroutine co in s_listCoroutines.ToArray())
 			{
-				if (co.m_bDone || (co.m_wait is WaitForEndOfFrame) != bEndOfFrame) continue;
-				if (co.m_wait is WaitForFixedUpdate) continue;
+				if (co.m_bDone) continue;
 				if (!Ready(co.m_wait)) continue;
 				co.m_wait = null;
 				Advance(co);
@@ -319,18 +310,15 @@ namespace UnityEngine
 			{
 				s_fFixedTime += Time.fixedDeltaTime;
 				Each(Running().Where(b => b.m_bStarted), "FixedUpdate");
-				foreach (Coroutine co in s_listCoroutines.ToArray())
-					if (!co.m_bDone && co.m_wait is WaitForFixedUpdate) { co.m_wait = null; Advance(co); }
 			}
 			if (Time.timeScale == 0f) s_fFixedTime = Time.time;
 			Each(Running().Where(b => b.m_bStarted), "Update");
 			RunInvokes();
-			RunCoroutines(false);
+			RunCoroutines();
 			foreach (GameObject go in s_listObjects.ToArray())
 				foreach (Animator a in go.m_listComponents.OfType<Animator>().ToArray())
 					if (a.m_Events.Count > 0 && !a.m_bDestroyed) a.Tick();
 			Each(Running().Where(b => b.m_bStarted), "LateUpdate");
-			RunCoroutines(true);
 			foreach (Action a in s_listFrameActions.ToArray()) { s_listFrameActions.Remove(a); try { a(); } catch (Exception e) { Log(e); } }
 			foreach (KeyValuePair<Object, float> d in s_listDestroy.ToArray())
 				if (d.Value <= Time.time) { s_listDestroy.Remove(d); DestroyNow(d.Key); }
@@ -372,7 +360,6 @@ namespace UnityEngine
 			}
 			s_listDestroy.RemoveAll(d => d.Key.m_bDestroyed);
 			CurrentScene = name;
-			Time.LevelLoaded();
 			bool bBuilt = SceneBuilder != null && SceneBuilder(name);
 			if (!bBuilt) Debug.LogWarning("Scene '" + name + "' has no builder yet");
 			int index = Scenes.IndexOf(name);
@@ -380,7 +367,6 @@ namespace UnityEngine
 			if (s_bLoading)
 				foreach (MonoBehaviour b in kept.Concat(Running().Except(kept)).ToList())
 					if (!b.m_bDestroyed && b.isActiveAndEnabled) Message(b, "OnLevelWasLoaded", index);
-			SceneManagement.SceneManager.RaiseLoaded(name, index);
 		}
 
 		// Instantiate ---------------------------------------------------------------------------

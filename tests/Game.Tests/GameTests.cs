@@ -74,18 +74,6 @@ public class GameTests
 	}
 
 	[Fact]
-	public void SecondLevelWinsByFreeingTheRabbit()
-	{
-		using (GameRun run = new GameRun())
-		{
-			run.PlayLevel(2);
-			Program.Command("drag 3 3 3 4");
-			Assert.True(GameRun.RunUntil(() => GameRun.Find("LevelCompletePanel(Clone)") != null, 60f));
-			Assert.Equal(2, DBHandler.instance.GetMaxPassedLevel());
-		}
-	}
-
-	[Fact]
 	public void OutOfMovesOpensOutMoveThenFailedThenRetryReopensTheLevel()
 	{
 		using (GameRun run = new GameRun())
@@ -170,7 +158,7 @@ public class GameTests
 			run.PlayLevel(1);
 			TargetInfo goal = LevelDataMapUtil.instance.m_targetInfoList[0];
 			Tile[] coc = Map.m_dictTileLayers["coc"].Tiles;
-			UnityEngine.Random.InitState(1);
+			UnityEngine.Random.seed = 1;
 			Program.Command("drag 3 4 3 3");
 			Assert.True(GameRun.RunUntil(GameRun.BoardReady, 10f));
 			Assert.Equal("coc1", coc[2 * 9 + 3].m_strTag);

@@ -379,6 +379,7 @@ public class MapTests
 			run.Click("Button_video");
 			Assert.Equal(22, DBHandler.instance.GetGemCount());
 			Assert.Equal("22", GameRun.Text("GemCountText"));
+			Assert.Equal(1f, Time.timeScale);
 		}
 	}
 
