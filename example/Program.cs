@@ -12,7 +12,7 @@ using SODA;
 /// Plays Unity's part: builds the first scene, runs frames, builds each scene that LoadLevel names,
 /// and takes the player's input as typed lines:
 ///   click NAME          a click on the active button of that name (its onClick)
-///   call TYPE.METHOD [ARGS]  a call of a public handler of the active component of that type (its result is printed)
+///   call TYPE.METHOD [ARGS]  a call of a public handler of the game's own class TYPE (its result is printed)
 ///   drag ROW COL ROW2 COL2  a drag on the board from a cell to its neighbour
 ///   escape              the Escape key
 ///   wait SECONDS        simulated time passes
@@ -119,12 +119,15 @@ public static class Program
 	}
 
 	/// <summary>Calls TYPE.METHOD on the active component of that type, with the arguments converted to the parameters' types
-	/// (a number, a string, or the name of an object whose component of that type is passed).</summary>
+	/// (a number, a string, or the name of an object whose component of that type is passed). TYPE is one of the game's
+	/// own classes (src/): not the engine's, the framework's, nor the stand-ins built beside them (Analytics, GoogleMobileAds).</summary>
 	static object Call(string target, string[] args)
 	{
 		int dot = target.LastIndexOf('.');
 		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
-		Type type = AssetJson.FindType(typeName);
+		Type type = typeof(DBHandler).Assembly.GetTypes().FirstOrDefault(t => t.FullName == typeName
+			&& t.Namespace != "Analytics" && (t.Namespace == null || !t.Namespace.StartsWith("GoogleMobileAds")));
+		if (type == null) throw new ArgumentException("No class " + typeName + " of the game");
 		Component comp = Engine.Live().Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).LastOrDefault(c => c != null);
 		object instance = comp;
 		MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)

@@ -6,13 +6,9 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-	public class AdFailedToLoadEventArgs : EventArgs { public string Message { get; set; } }
+	public class AdFailedToLoadEventArgs : EventArgs { }
 	public class CustomNativeEventArgs : EventArgs { }
-	public class Reward : EventArgs
-	{
-		public string Type { get; set; }
-		public double Amount { get; set; }
-	}
+	public class Reward : EventArgs { }
 
 	public class AdRequest
 	{
@@ -74,7 +70,7 @@ namespace GoogleMobileAds.Api
 			m_bLoaded = false;
 			Debug.Log("Reward video shown (" + m_strAdUnitId + ")");
 			if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
-			if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+			if (OnAdRewarded != null) OnAdRewarded(this, new Reward());
 			if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
 		}
 	}

@@ -13,37 +13,28 @@ using UnityEngine;
 namespace Facebook.Unity
 {
 	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, DELETE }
 
 	public interface IResult
 	{
 		string Error { get; }
 		string RawResult { get; }
-		bool Cancelled { get; }
 	}
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { }
-	public interface IAppRequestResult : IResult { string RequestID { get; } IEnumerable<string> To { get; } }
-	public interface IShareResult : IResult { string PostId { get; } }
+	public interface IAppRequestResult : IResult { }
 
-	class Result : ILoginResult, IGraphResult, IAppRequestResult, IShareResult
+	class Result : ILoginResult, IGraphResult, IAppRequestResult
 	{
 		public string Error { get; set; }
 		public string RawResult { get; set; }
-		public bool Cancelled { get; set; }
-		public AccessToken AccessToken { get; set; }
-		public string RequestID { get; set; }
-		public IEnumerable<string> To { get; set; }
-		public string PostId { get; set; }
 	}
 
 	public class AccessToken
 	{
 		public static AccessToken CurrentAccessToken { get; internal set; }
 		public string UserId { get; internal set; }
-		public string TokenString { get; internal set; }
 	}
 
 	public static class FB
@@ -70,7 +61,7 @@ namespace Facebook.Unity
 			if (callback != null) Engine.Later(() => callback((T)(IResult)r));
 		}
 
-		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete)
 		{
 			IsInitialized = true;
 			if (onInitComplete != null) Engine.Later(() => onInitComplete());
@@ -80,11 +71,10 @@ namespace Facebook.Unity
 		{
 			string id = Environment.GetEnvironmentVariable("FB_USER_ID");
 			Result r = new Result();
-			if (string.IsNullOrEmpty(id)) { r.Cancelled = true; r.RawResult = "{\"cancelled\":true}"; }
+			if (string.IsNullOrEmpty(id)) r.RawResult = "{\"cancelled\":true}";
 			else
 			{
-				AccessToken.CurrentAccessToken = new AccessToken { UserId = id, TokenString = "token-" + id };
-				r.AccessToken = AccessToken.CurrentAccessToken;
+				AccessToken.CurrentAccessToken = new AccessToken { UserId = id };
 				r.RawResult = "{\"user_id\":\"" + id + "\"}";
 				JsonObject data = Load();
 				JsonObject users = data["users"].AsObject();
@@ -96,17 +86,16 @@ namespace Facebook.Unity
 		}
 		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
-		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
 		{
 			Result r = new Result();
 			if (!IsLoggedIn) r.Error = "An active access token must be used to query information about the current user.";
-			else r.RawResult = Graph(query, method, out string error);
+			else r.RawResult = Graph(query, method);
 			if (r.Error == null && r.RawResult == null) r.Error = "Unsupported request: " + query;
 			Answer(callback, r);
 		}
-		static string Graph(string query, HttpMethod method, out string error)
+		static string Graph(string query, HttpMethod method)
 		{
-			error = null;
 			JsonObject data = Load();
 			JsonObject users = data["users"].AsObject();
 			string me = AccessToken.CurrentAccessToken.UserId;
@@ -173,23 +162,20 @@ namespace Facebook.Unity
 				reqs.Add(new JsonObject { ["id"] = requestId + "_" + i, ["from"] = me, ["to"] = targets[i], ["message"] = message, ["data"] = data, ["title"] = title });
 			Save(all);
 			Debug.Log("FB.AppRequest \"" + message + "\" to " + string.Join(",", targets));
-			r.RequestID = requestId; r.To = targets; r.RawResult = "{\"request\":\"" + requestId + "\"}";
+			r.RawResult = "{\"request\":\"" + requestId + "\"}";
 			Answer(callback, r);
 		}
 
 		/// <summary>Records the post in the stand-in's data.</summary>
-		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
+		public static void ShareLink(string contentTitle = "", string contentDescription = "")
 		{
-			Result r = new Result();
-			if (!IsLoggedIn) { r.Cancelled = true; Answer(callback, r); return; }
+			if (!IsLoggedIn) return;
 			JsonObject all = Load();
 			JsonArray posts = all["posts"].AsArray();
 			string postId = AccessToken.CurrentAccessToken.UserId + "_" + (posts.Count + 1);
-			posts.Add(new JsonObject { ["id"] = postId, ["from"] = AccessToken.CurrentAccessToken.UserId, ["title"] = contentTitle, ["description"] = contentDescription, ["link"] = contentURL == null ? null : contentURL.ToString() });
+			posts.Add(new JsonObject { ["id"] = postId, ["from"] = AccessToken.CurrentAccessToken.UserId, ["title"] = contentTitle, ["description"] = contentDescription });
 			Save(all);
 			Debug.Log("FB.ShareLink \"" + contentTitle + "\": " + contentDescription);
-			r.PostId = postId; r.RawResult = "{\"id\":\"" + postId + "\"}";
-			Answer(callback, r);
 		}
 	}
 }

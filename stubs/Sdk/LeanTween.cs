@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic, easeInSine, easeOutSine, easeInOutSine }
+public enum LeanTweenType { linear, easeInQuad, easeInCubic, easeInOutSine }
 
 public class LTBezierPath
 {
@@ -43,9 +43,7 @@ public class LTDescr
 	public LTDescr setLoopPingPong() { m_bPingPong = true; if (m_nLoops <= 1) m_nLoops = -1; return this; }
 	public LTDescr setOnComplete(Action onComplete) { m_onComplete = onComplete; return this; }
 	public LTDescr setOnComplete(Action<object> onComplete) { m_onCompleteObj = onComplete; return this; }
-	public LTDescr setOnComplete(Action<object> onComplete, object onCompleteParam) { m_onCompleteObj = onComplete; m_onCompleteParam = onCompleteParam; return this; }
 	public LTDescr setOnCompleteParam(object onCompleteParam) { m_onCompleteParam = onCompleteParam; return this; }
-	public LTDescr setOrientToPath(bool doesOrient) { m_bOrient2d = doesOrient; return this; }
 	public LTDescr setOrientToPath2d(bool doesOrient2d) { m_bOrient2d = doesOrient2d; return this; }
 
 	internal float Eased(float t)
@@ -53,13 +51,7 @@ public class LTDescr
 		switch (m_ease)
 		{
 			case LeanTweenType.easeInQuad: return t * t;
-			case LeanTweenType.easeOutQuad: return t * (2f - t);
-			case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
 			case LeanTweenType.easeInCubic: return t * t * t;
-			case LeanTweenType.easeOutCubic: { float u = t - 1f; return u * u * u + 1f; }
-			case LeanTweenType.easeInOutCubic: return t < 0.5f ? 4f * t * t * t : (t - 1f) * (2f * t - 2f) * (2f * t - 2f) + 1f;
-			case LeanTweenType.easeInSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-			case LeanTweenType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2f);
 			case LeanTweenType.easeInOutSine: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1f);
 			default: return t;
 		}
@@ -71,7 +63,6 @@ public class LeanTween : MonoBehaviour
 	static readonly List<LTDescr> s_tweens = new List<LTDescr>();
 	static LeanTween s_runner;
 
-	public static void init() { init(400); }
 	public static void init(int maxSimultaneousTweens) { Runner(); }
 	static void Runner()
 	{
@@ -121,11 +112,6 @@ public class LeanTween : MonoBehaviour
 	public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
 	{
 		return Add(rectTrans.gameObject, time, () => Lerp(() => rectTrans.anchoredPosition3D, v => rectTrans.anchoredPosition3D = v, to));
-	}
-	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
-	{
-		Transform tr = gameObject.transform;
-		return Add(gameObject, time, () => Lerp(() => tr.localPosition, v => tr.localPosition = v, to));
 	}
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
 	{

@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace OnePF
 {
-	public enum OptionsVerifyMode { VERIFY_EVERYTHING, VERIFY_SKIP, VERIFY_ONLY_KNOWN }
-	public enum SearchStrategy { INSTALLER, BEST_FIT, INSTALLER_THEN_BEST_FIT }
+	public enum OptionsVerifyMode { VERIFY_EVERYTHING }
+	public enum SearchStrategy { INSTALLER_THEN_BEST_FIT }
 
 	public class Options
 	{
@@ -24,9 +24,7 @@ namespace OnePF
 	public class Purchase
 	{
 		public string Sku { get; internal set; }
-		public string OrderId { get; internal set; }
-		public string DeveloperPayload { get; internal set; }
-		public override string ToString() { return "Purchase " + Sku + " (" + OrderId + ")"; }
+		public override string ToString() { return "Purchase " + Sku; }
 	}
 
 	public class Inventory
@@ -34,11 +32,10 @@ namespace OnePF
 		readonly List<Purchase> m_purchases;
 		internal Inventory(List<Purchase> purchases) { m_purchases = purchases; }
 		public List<Purchase> GetAllPurchases() { return new List<Purchase>(m_purchases); }
-		public override string ToString() { return "Inventory with " + m_purchases.Count + " purchases"; }
 	}
 
-	public static class OpenIAB_Android { public const string STORE_GOOGLE = "com.google.play"; }
-	public static class OpenIAB_iOS { public const string STORE = "appstore"; }
+	public static class OpenIAB_Android { public const string STORE_GOOGLE = "STORE_GOOGLE"; }
+	public static class OpenIAB_iOS { public const string STORE = "STORE"; }
 
 	public static class OpenIABEventManager
 	{
@@ -52,7 +49,6 @@ namespace OnePF
 		public static event Action<string> consumePurchaseFailedEvent;
 
 		internal static void BillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
-		internal static void BillingNotSupported(string e) { if (billingNotSupportedEvent != null) billingNotSupportedEvent(e); }
 		internal static void InventoryQueried(Inventory i) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(i); }
 		internal static void InventoryFailed(string e) { if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(e); }
 		internal static void Purchased(Purchase p) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }
@@ -66,11 +62,10 @@ namespace OnePF
 		static readonly Dictionary<string, string> s_skuMap = new Dictionary<string, string>();
 		static readonly List<Purchase> s_owned = new List<Purchase>();
 		static bool s_bInitialized;
-		static int s_nOrders;
 		static OpenIAB() { Engine.Resetting += () => { s_owned.Clear(); s_bInitialized = false; }; }
 
-		/// <summary>Whether purchases are paid. Off: every purchase fails unpaid. Only a test sets it.</summary>
-		public static bool TestPays { get; set; }
+		/// <summary>Whether purchases are paid. Off: every purchase fails unpaid. Only the tests reach it.</summary>
+		internal static bool TestPays { get; set; }
 
 		public static void mapSku(string sku, string storeName, string storeSku) { s_skuMap[storeName + "/" + sku] = storeSku; }
 		public static void init(Options options)
@@ -91,7 +86,7 @@ namespace OnePF
 				Engine.Later(() => OpenIABEventManager.PurchaseFailed(-1005, "Purchase of " + sku + " was not paid"));
 				return;
 			}
-			Purchase p = new Purchase { Sku = sku, OrderId = "order" + (++s_nOrders), DeveloperPayload = developerPayload };
+			Purchase p = new Purchase { Sku = sku };
 			s_owned.Add(p);
 			Engine.Later(() => OpenIABEventManager.Purchased(p));
 		}

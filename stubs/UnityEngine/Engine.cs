@@ -11,8 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_root;
-		internal string m_strMethod;
 		internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
 		internal bool m_bDone;
@@ -200,7 +198,7 @@ namespace UnityEngine
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
-			Coroutine co = new Coroutine { m_owner = owner, m_root = routine };
+			Coroutine co = new Coroutine { m_owner = owner };
 			co.m_stack.Push(routine);
 			s_listCoroutines.Add(co);
 			Advance(co);
@@ -263,10 +261,6 @@ namespace UnityEngine
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
 			s_listInvokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_listInvokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
 		}
 		static void RunInvokes()
 		{
