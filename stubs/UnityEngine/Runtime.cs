@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): time, input, logging, the application, PlayerPrefs
 // and the yield instructions of coroutines.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
