@@ -399,8 +399,7 @@ public class MapTests
 			Assert.Equal(25, DBHandler.instance.GetGemCount());
 			Assert.Equal(6, DBHandler.instance.GetGameItemCount(Config.GAMEITEM_KEY[0]));
 			Assert.True(DBHandler.instance.feedback);
-			run.Click("Button_next");
-			Assert.Equal(25, DBHandler.instance.GetGemCount());
+			Assert.Null(GameRun.Find("Button_next"));
 		}
 	}
 
