@@ -123,7 +123,7 @@ public class GridDirPrefab : MonoBehaviour
             return;
 
         int nextKey =  SodaUtil.getNextDirKey(grid.nRow, grid.nCol);
-        int nRow = 0,nCol = 0;
+        int nRow = grid.nRow,nCol = grid.nCol;
         int nIndex = 1;
         while (nextKey >= 0)
         {

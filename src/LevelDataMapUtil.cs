@@ -2000,6 +2000,21 @@ public class LevelDataMapUtil : MonoBehaviour
 			return false;
 		}
 
+		if( m_targetParams.nMaxBalloon > 0 && m_targetParams.nBalloon < m_targetParams.nMaxBalloon )
+		{
+			return false;
+		}
+
+		if( m_targetParams.nMaxRainbowCake > 0 && m_targetParams.nRainbowCake < m_targetParams.nMaxRainbowCake )
+		{
+			return false;
+		}
+
+		if( m_targetParams.nMaxBubble > 0 && m_targetParams.nBubble < m_targetParams.nMaxBubble )
+		{
+			return false;
+		}
+
 		return true;
 	}
 

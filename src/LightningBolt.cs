@@ -67,22 +67,21 @@ public class LightningBolt : MonoBehaviour {
 
 		int amt = lineParticleSystem.GetParticles(mLineParticles);
 
-        // Positions are copied from the tiles before comparing, so these distance checks are
-        // always 0 and never reset the end effect.
+        // A tile that moved since the last frame makes the bolt grow again toward its new place.
         if (m_startTile != null)
         {
-            m_startPos = m_startTile.transform.position;
             if (((Vector3.Distance(m_startTile.transform.position, m_startPos)) > 0.01f) && m_bShowEndEffect ) {
 				m_bShowEndEffect = false;
 			}
+            m_startPos = m_startTile.transform.position;
         }
         if (m_endTile != null)
         {
-            m_endPos = m_endTile.transform.position;
             if (((Vector3.Distance(m_endTile.transform.position, m_endPos)) > 0.01f) && m_bShowEndEffect)
             {
 				m_bShowEndEffect = false;
 			}
+            m_endPos = m_endTile.transform.position;
         }
         Vector3 startPos = m_startPos;
         Vector3 endPos = m_endPos;

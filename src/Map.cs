@@ -48,8 +48,8 @@ public struct Grid
 
     public static bool operator <(Grid A, Grid other)
     {
-        if (A.nRow < other.nRow)
-            return true;
+        if (A.nRow != other.nRow)
+            return A.nRow < other.nRow;
 
         if (A.nCol < other.nCol)
             return true;
@@ -59,7 +59,7 @@ public struct Grid
 
     public static bool operator >(Grid A, Grid other)
     {
-        if (A < other)
+        if (A < other || A == other)
             return false;
 
         return true;
@@ -94,17 +94,20 @@ public class Across
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return startGrid.GetHashCode() * 31 + endGrid.GetHashCode();
     }
 
     public static bool operator ==(Across A, Across B)
     {
+        if (ReferenceEquals(A, null))
+            return ReferenceEquals(B, null);
+
         return A.Equals(B);
     }
 
     public static bool operator !=(Across A, Across B)
     {
-        return !(A.Equals(B));
+        return !(A == B);
     }
 };
 

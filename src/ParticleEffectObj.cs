@@ -728,8 +728,10 @@ public class ParticleEffectObj : MonoBehaviour {
 			CookieLog.Log("---load effect prefab error!!---strEffectPath : " + strEffectPath);
 		}
 		
-		// If the prefab failed to load and there was no cache hit, particleEffect is null here.
-		particleEffect.playAni();
+		// If the prefab failed to load and there was no cache hit, particleEffect is null here and
+		// null is returned.
+		if (particleEffect != null)
+			particleEffect.playAni();
 	
 		return particleEffect;
 	}
@@ -749,6 +751,8 @@ public class ParticleEffectObj : MonoBehaviour {
 		bool bJam = effectTile.m_bJamBeeFlag;
 		
 		ParticleEffectObj particleEffect = CreateAndShow(posTile,effectType,strTag,bJam);
+		if (particleEffect == null)
+			return null;
 		particleEffect.m_effectTile = effectTile;
 		particleEffect.m_enumPSEffectType = effectType;
 		

@@ -78,7 +78,7 @@ public class Water2DScript : MonoBehaviour
 
 	public void setGuideWaterTop(float fTopy)
 	{
-		topY = 95;
+		topY = fTopy;
 	}
 
 	public void setWaterTop(float fTopy)

@@ -71,8 +71,9 @@ namespace SODA {
                     continue;
                 }
 
-                // A neighbour covered by the trans layer is skipped and does not pop.
-                Tile transTile = transLayer.Tiles[aroundkeys[i1]];
+                // A neighbour covered by the trans layer is skipped and does not pop. A level
+                // without that layer covers nothing.
+                Tile transTile = transLayer != null ? transLayer.Tiles[aroundkeys[i1]] : null;
                 if (transTile != null) {
                     continue;
                 }

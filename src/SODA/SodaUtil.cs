@@ -1440,7 +1440,7 @@ namespace SODA
                     }
                     else
                     {
-                        c += new Vector3(0, f1Time, 0);
+                        c += new Vector3(f1Time, 0, 0);
                     }
 
                 }
@@ -4579,9 +4579,10 @@ namespace SODA
 			int startY = m_tileMapInstance.getSubBoardStartY();
 			int endX = m_tileMapInstance.getSubBoardEndX();
 			int endY = m_tileMapInstance.getSubBoardEndY();
-			for (int i = startY; i < endY; i++)
+			// One entry per cell of the whole map, so an entry's index is its key.
+			for (int i = 0; i < (int)m_tileMapInstance.MapSize.y; i++)
 			{
-				for (int j = startX; j < endX; j++)
+				for (int j = 0; j < (int)m_tileMapInstance.MapSize.x; j++)
 				{
 					int nKey = (int)(m_tileMapInstance.MapSize.x * i + j);
 					JOINTINFO tmp = new JOINTINFO();
@@ -5055,7 +5056,7 @@ namespace SODA
 			{
 				return;
 			}
-			int nRandom2 = Random.Range( 0, nCount -1 );
+			int nRandom2 = Random.Range( 0, nCount );
 			elemTiles[ nRandom2 ].playNormalIdleAni();
 		}
 
@@ -5641,16 +5642,19 @@ namespace SODA
 			List<Tile> allBasicTiles = new List<Tile>();
 			m_tileMapInstance.getAllBasicTiles( ref allBasicTiles );
 			List<int> nIndexs = new List<int>();
+			List<int> nTriedIndexs = new List<int>();
 			int nMaxCount = allBasicTiles.Count - 1;
 			// Leftover moves turn into one random base tile each, skipping fish target grids. The
-			// last tile in the list is never picked, because the upper bound is exclusive.
+			// last tile in the list is never picked, because the upper bound is exclusive. The
+			// draw stops once every index has been tried.
 			UnityEngine.Random.seed = Util.GetSecondNow();
 			while( true )
 			{
 				int nRandomIndex = Random.Range( 0, nMaxCount );
-				bool bContainKey = nIndexs.Contains( nRandomIndex );
+				bool bContainKey = nTriedIndexs.Contains( nRandomIndex );
 				if ( bContainKey == false )
 				{
+					nTriedIndexs.Add( nRandomIndex );
                     int nKey = (int)(LevelDataMapUtil.instance.m_curTileMap.MapSize.x * allBasicTiles[nRandomIndex].m_nRow + allBasicTiles[nRandomIndex].m_nCol);
 					if ( !isFishTargetGrid( nKey ) )
 					{
@@ -5661,7 +5665,7 @@ namespace SODA
 				{
 					break;
 				}
-				if ( nIndexs.Count == nMaxCount )
+				if ( nTriedIndexs.Count >= nMaxCount )
 				{
 					break;
 				}

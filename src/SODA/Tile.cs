@@ -1211,9 +1211,9 @@ namespace SODA
 			Vector2 lastLoc = SodaUtil.TransformPositionToGridIndex(vStart);
 			int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * lastLoc.y) + lastLoc.x);
 			transform.position = vStart;
-			// bNeedBounce is computed here, but the branch below tests only m_bEnableBounceFlag.
+			// Tiles bounce only while the game is running.
 			bool bNeedBounce = m_bEnableBounceFlag && SodaUtil.m_tileMapInstance.m_enumGameStatus == enumGameStatus.STATUS_RUNNING;
-			if (m_bEnableBounceFlag == true)
+			if (bNeedBounce == true)
 			{
 				if (SodaUtil.m_tileMapInstance.m_bPlayLandedSound == false && bActiveGrid == true)
 				{

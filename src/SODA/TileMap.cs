@@ -2063,8 +2063,12 @@ namespace SODA
                 {
                     ParticleEffectObj eftObj = ParticleEffectObj.CreateAndShow(tile, enumParticleEffectType.EnumPSEffectType_SAVEELEMBOTTLE);
                     float eftTime = 0.5f;
-                    eftObj.delayRemoveEffect(eftTime);
-                    Vector2 eftPos = eftObj.gameObject.transform.position;
+                    Vector2 eftPos = tile.gameObject.transform.position;
+                    if (eftObj != null)
+                    {
+                        eftObj.delayRemoveEffect(eftTime);
+                        eftPos = eftObj.gameObject.transform.position;
+                    }
                     // A bottle flies to the target panel only after its 0.5 s save effect.
                     StartCoroutine(delayCollectBottleFun(tile.tag, eftPos, eftTime));
                 }
@@ -2253,8 +2257,12 @@ namespace SODA
             else if (strTag.Contains("bottle"))
             {
                 ParticleEffectObj eObj = ParticleEffectObj.CreateAndShow(posEffect, enumParticleEffectType.EnumPSEffectType_SAVEELEMBOTTLE,strTag);
-                goEffect = eObj.getEffectGO();
-                eObj.delayRemoveEffect(ftime + 0.2f);
+                // Without a save effect for the tag, the caller flies a copy of the tile instead.
+                if (eObj != null)
+                {
+                    goEffect = eObj.getEffectGO();
+                    eObj.delayRemoveEffect(ftime + 0.2f);
+                }
             }
             return goEffect;
         }
@@ -3341,19 +3349,19 @@ namespace SODA
                         {
                             if (!RamData.m_bClimbFlag)
                             {
-                                DBHandler.instance.SaveLevelScore(LevelDataMapUtil.instance.m_nLevelID, nThisScore);
-
                                 int nDBGotScore = DBHandler.instance.GetScore(LevelDataMapUtil.instance.m_nLevelID);
                                 int nDBGotStar = LevelDropParamLoader.getInstance().getStarByScore(LevelDataMapUtil.instance.m_nLevelID, nDBGotScore);
 
+                                DBHandler.instance.SaveLevelScore(LevelDataMapUtil.instance.m_nLevelID, nThisScore);
+
                                 // A higher level than the best passed counts as a new pass.
-                                // Otherwise more stars is judged against the stored score, which
-                                // was just saved.
+                                // Otherwise more stars is judged against the stored score, read
+                                // before this run's score was saved.
                                 if (LevelDataMapUtil.instance.m_nLevelID > nMaxLevelID)
                                 {
                                     RamData.enterSelectLevel = EnterSelectLevel.PassNewLevel;
                                 }
-                                else if (nDBGotStar > nStarNums)
+                                else if (nStarNums > nDBGotStar)
                                 {
                                     RamData.enterSelectLevel = EnterSelectLevel.MoreStars;
                                 }

@@ -74,33 +74,83 @@ public class GameTests
 	}
 
 	[Fact]
-	public void OutOfMovesOpensOutMoveThenFailedThenRetryReopensTheLevel()
+	public void WinWithMoreStarsThanTheStoredScoreShowsMoreStars()
 	{
 		using (GameRun run = new GameRun())
+		{
+			run.PlayLevel(1);
+			DBHandler.instance.SaveLevelScore(1, 1);
+			Program.Command("drag 3 4 4 4");
+			Assert.True(GameRun.RunUntil(() => GameRun.Find("LevelCompletePanel(Clone)") != null, 60f));
+			Assert.Equal(EnterSelectLevel.MoreStars, RamData.enterSelectLevel);
+		}
+	}
+
+	[Fact]
+	public void OutOfMovesOpensOutMoveThenFailedThenRetryReopensTheLevel()
+	{
+		using (GameRun run = new GameRun("1003"))
 		{
 			run.PlayLevel(3);
 			GameRun.RunOutOfMoves();
 			Assert.Equal("Go on with " + Config.ADD5MOVES_GEM, GameRun.Find("Button_buyMoves").transform.Find("Text").GetComponent<Text>().text);
 			run.Click("Button_close");
 			Assert.Equal("Oh bad luck! Keep trying!", GameRun.Text("Description"));
+			run.Click("FBLoginButton");
+			SynDataHandler.instance.FetchScores(new System.Collections.Generic.List<string> { "1003" });
+			Engine.Run(1f);
+			Assert.Single(Engine.Live(), g => g.activeInHierarchy && g.name == "RankInviteLong(Clone)");
 			run.Click("Button_retry");
 			Assert.Equal("SelectLevelScene", Engine.CurrentScene);
 			Assert.Equal("Level 3", GameRun.Text("LevelTitle"));
 		}
 	}
 
-	[Fact]
-	public void RetryWithNoLivesOpensRefill()
+	[Theory]
+	[InlineData(1, "RefillHeartPanel(Clone)")]
+	[InlineData(5, "StartPanel(Clone)")]
+	public void RetryOpensRefillWithNoLivesElseTheStartPanel(int lives, string panel)
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.PlayLevel(3, 1);
-			Assert.Equal(0, DBHandler.instance.GetLifeInfo().lifeCount);
+			run.PlayLevel(3, lives);
+			Assert.Equal(lives - 1, DBHandler.instance.GetLifeInfo().lifeCount);
 			RamData.enterSelectLevel = EnterSelectLevel.Retry;
 			Application.LoadLevel("SelectLevelScene");
 			Engine.Run(1f);
-			Assert.NotNull(GameRun.Find("RefillHeartPanel(Clone)"));
+			Assert.NotNull(GameRun.Find(panel));
 		}
+	}
+
+	[Fact]
+	public void EffectsGoalsAndLeftoverMovesOnEdgeInput()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.PlayLevel(2);
+			GameRun.Cell(1, 1).m_bFishTarget = true;
+			LevelDataMapUtil.instance.m_nCurMoves = 100;
+			Assert.True(System.Threading.Tasks.Task.Run(() => SodaUtil.restMoveToProp()).Wait(5000));
+			Assert.Null(ParticleEffectObj.CreateAndShow(Vector2.zero, enumParticleEffectType.EnumPSEffectType_SAVEELEMBOTTLE, "elem7_bottle"));
+			LevelDataMapUtil.instance.m_targetParams.nMaxBalloon = 1;
+			Assert.False(LevelDataMapUtil.instance.isTargetFinished());
+			Map.m_dictTileLayers.Remove("trans");
+			GameRun.Cell(0, 1).m_strTag = "balloon";
+			SodaBalloonUtil.checkRemoveBalloon(0);
+			Assert.True(GameRun.Cell(0, 1).m_bIsNeedRemove);
+		}
+	}
+
+	[Fact]
+	public void GridsOrderByRowThenColumnAndSpansCompareByTheirEnds()
+	{
+		Assert.False(new Grid(2, 0) < new Grid(1, 5));
+		Assert.True(new Grid(1, 5) < new Grid(2, 0));
+		Assert.False(new Grid(1, 1) > new Grid(1, 1));
+		Across a = new Across(), b = new Across(), none = null;
+		Assert.Contains(b, new System.Collections.Generic.HashSet<Across> { a });
+		Assert.True(none == null);
+		Assert.True(a != none);
 	}
 
 	/// <summary>Puts a tile of the tag in a cell the way the level loader does, replacing what was there.</summary>
