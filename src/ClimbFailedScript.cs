@@ -101,9 +101,10 @@ public class ClimbFailedScript : PopPanel
         DBHandler.instance.nClimbLevelLeft = 5;
         DBHandler.instance.bClimbIngameFlag = false;
 
-        // With no lives left, the refill panel opens instead of restarting at level 1.
+        // With no lives left and none unlimited, the refill panel opens instead of restarting at
+        // level 1.
         int nLife = DBHandler.instance.GetLifeInfo().lifeCount;
-        if (nLife <= 0)
+        if (nLife <= 0 && !DBHandler.instance.CheckUnlimitedLife())
         {
             RefillHeartScript.CreateAndShow(transform.parent);
         }

@@ -100,6 +100,8 @@ public class DailyBonusScript : MonoBehaviour {
 				// Matching by button index assumes every item has a Button and they come back in
 				// child order.
 				int gemCount = System.Convert.ToInt32(DBHandler.instance.dailyBonusList[i]);
+				// The reward is taken once: the button stays off while the panel hides.
+				sender.enabled = false;
 				DBHandler.instance.AddGem(gemCount);
 				DBHandler.instance.dailyReward = true;
 				// Lets other screens refresh their gem counts after the grant.

@@ -20,8 +20,8 @@ public class FailedPanelScript : PopPanel {
 	public int targetWidth = 100;
 
 	public static void CreateAndShow(Transform parent, List<TargetInfo> targets) {
-		// Only one failed panel at a time: the shared name is set here and cleared only by
-		// HideAndDestroy, which this panel's own exits never call.
+		// Only one failed panel at a time: the shared name is set here and cleared when the panel
+		// leaves for the level select scene.
 		if (PopPanel.m_strCurPopPanelName == "FailedPanel")
 			return;
 		PopPanel.m_strCurPopPanelName = "FailedPanel";
@@ -114,6 +114,7 @@ public class FailedPanelScript : PopPanel {
 		// the panels are destroyed with the scene.
 		yield return new WaitForSeconds (0.5f);
 		PopPanel.mPopPanels.Clear ();
+		PopPanel.m_strCurPopPanelName = string.Empty;
 		Application.LoadLevel ("SelectLevelScene");
 	}
 }

@@ -60,10 +60,6 @@ public class MultiScreenScript : MonoBehaviour
 	
 	private void AdapterScreen ()
 	{
-		// 映射框中有多少的Unit
-		Camera.main.orthographicSize = Screen.height * Config.ScreenWidthUnit * 0.5f / Screen.width;
-		
-		
 		float aspect = (float)Screen.height/(float)Screen.width;
 		
 		CanvasScaler[] scalers = FindObjectsOfType(typeof(CanvasScaler)) as CanvasScaler[];
@@ -89,6 +85,9 @@ public class MultiScreenScript : MonoBehaviour
 			mReferenceResolution = new Vector2(640, (int)(640 * aspect));
 			scaler.referenceResolution = mReferenceResolution;
 		}
+		
+		// 映射框中有多少的Unit
+		Camera.main.orthographicSize = Screen.height * Config.ScreenWidthUnit * 0.5f / Screen.width;
 	}
 	
 }

@@ -78,9 +78,9 @@ public class PurchaseItemScript : PopPanel {
 			HideAndDestroy ();
 			DBHandler.instance.AddGem (-price);
 			DBHandler.instance.RefillGameItem (mItemKey);
-			// Listeners refresh their item counts when this is posted; the gem label refreshes
-			// only on a purchase-done notification.
+			// Listeners refresh their item counts and gem labels when these are posted.
 			NotificationCenter.defaultCenter.PostNotification (this, "OnGameItemChangedNotification");
+			NotificationCenter.defaultCenter.PostNotification (this, "OnPurchaseDoneNotifycation");
 		} else {
 			ShopScript.CreateAndShow (transform.parent);
 		}

@@ -158,6 +158,11 @@ public class SelectLevelScript : MonoBehaviour
 					// Stars are shown only on levels already played; for example star = 2 turns on
 					// the first two of the three star children.
 					int star = LevelDropParamLoader.getInstance().getStarByScore((i + 1), score);
+					// The level just passed keeps its new stars hidden for PlayButtonStarAnimation.
+					if ((i + 1) == RamData.level && (RamData.enterSelectLevel == EnterSelectLevel.PassNewLevel || RamData.enterSelectLevel == EnterSelectLevel.MoreStars))
+					{
+						star = System.Math.Min(star, RamData.lastBestStarCount);
+					}
 					for (int j = 0; j < 3; j++)
 					{
 						starsContainer.transform.GetChild(j).gameObject.SetActive(star > j);
@@ -193,8 +198,9 @@ public class SelectLevelScript : MonoBehaviour
 		else if (RamData.enterSelectLevel == EnterSelectLevel.Retry)
 		{
 			int lifeCount = DBHandler.instance.GetLifeInfo().lifeCount;
-			// A retry with no lives opens the refill panel instead of the start panel.
-			if (lifeCount <= 0)
+			// A retry with no lives, and none unlimited, opens the refill panel instead of the start
+			// panel.
+			if (lifeCount <= 0 && !DBHandler.instance.CheckUnlimitedLife())
 			{
 				RefillHeartScript.CreateAndShow(transform);
 			}

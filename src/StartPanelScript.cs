@@ -104,6 +104,7 @@ public class StartPanelScript : PopPanel {
 		RamData.lastBestStarCount = LevelDropParamLoader.getInstance().getStarByScore(mLevel, star);
 
 		popPanels.Clear();
+		m_strCurPopPanelName = string.Empty;
 
 		Application.LoadLevel("GameScene");
 

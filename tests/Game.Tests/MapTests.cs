@@ -232,7 +232,10 @@ public class MapTests
 			run.Click("Level_1(Clone)");
 			Assert.Equal("x 2", GameRun.Find("Day1").transform.Find("bonusGemCount").GetComponent<Text>().text);
 			Assert.False(GameRun.Find("Day2").GetComponent<Button>().enabled);
-			run.Click("Day1");
+			Button day1 = GameRun.Find("Day1").GetComponent<Button>();
+			day1.Click();
+			day1.Click();
+			Engine.Run(1f);
 			Assert.Equal(22, DBHandler.instance.GetGemCount());
 			Assert.Equal("22", GameRun.Text("GemCountText"));
 			Assert.True(DBHandler.instance.dailyReward);
@@ -400,6 +403,30 @@ public class MapTests
 			Assert.Equal(6, DBHandler.instance.GetGameItemCount(Config.GAMEITEM_KEY[0]));
 			Assert.True(DBHandler.instance.feedback);
 			Assert.Null(GameRun.Find("Button_next"));
+		}
+	}
+
+	[Fact]
+	public void TabletScreenSizesTheCameraFromItsOwnWidth()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.OpenMap();
+			Screen.width = 768;
+			Screen.height = 1024;
+			try
+			{
+				MultiScreenScript.instance = null;
+				new GameObject("MultiScreen").AddComponent<MultiScreenScript>();
+				Assert.Equal(1024 * 10.4f * 0.5f / 768, Camera.main.orthographicSize, 3);
+			}
+			finally
+			{
+				Screen.width = 720;
+				Screen.height = 1280;
+				Config.ScreenWidthUnit = 9.4f;
+				MultiScreenScript.instance = null;
+			}
 		}
 	}
 
