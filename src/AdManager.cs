@@ -87,7 +87,10 @@ public class AdManager : MonoBehaviour
 
     void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
     {
-        NotificationCenter.defaultCenter.PostNotification(this, "OnVideoLoadEventNotifycation");
+        UnityMainThreadDispatcher.instance.Enqueue(() =>
+        {
+            NotificationCenter.defaultCenter.PostNotification(this, "OnVideoLoadEventNotifycation");
+        });
     }
 
     void HandleRewardBasedVideoOpened(object sender, EventArgs args)

@@ -23,6 +23,8 @@ public class FBHandler : MonoBehaviour {
 	private  Dictionary<string, Texture>	mAvatars		= new Dictionary<string, Texture>();  
 	public 	 Dictionary<string, Texture>	avatars			{ get { return this.mAvatars; } }
 
+	private  int	mProfileRetries	= 0;
+
 	/// <summary>
 	/// Wipes every per-account cache, including the synced score data, so a new login never shows
 	/// the previous account's friends or messages.
@@ -156,6 +158,7 @@ public class FBHandler : MonoBehaviour {
 		if (FB.IsLoggedIn) {
 			Debug.Log("Already logged in");
 			NotificationCenter.defaultCenter.PostNotification(this, "OnFBLoginNotifictation");
+			mProfileRetries = 0;
 			// Only up to 100 friends are requested.
 			FB.API("/me?fields=id,name,friends.limit(100).fields(name,id)", HttpMethod.GET, ProfileCallback);
 		}
@@ -168,6 +171,7 @@ public class FBHandler : MonoBehaviour {
 	private	void LoginCallback(ILoginResult result)	{
 		NotificationCenter.defaultCenter.PostNotification(this, "OnFBLoginNotifictation");
 		if (FB.IsLoggedIn) {
+			mProfileRetries = 0;
 			FB.API("/me?fields=id,name,friends.limit(100).fields(name,id)", HttpMethod.GET, ProfileCallback);
 			
 			Util.AppsflyerTrackFBLogin();
@@ -175,13 +179,15 @@ public class FBHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// On error the same query is re-issued right away with no limit or delay, so a lasting failure
-	/// keeps retrying.
+	/// On error the same query is re-issued right away, at most three times after each login or
+	/// restored session.
 	/// </summary>
 	private	void ProfileCallback(IGraphResult result)	{
 		if (result.Error != null) {
 			Debug.Log(result.Error);
-			FB.API("/me?fields=id,name,friends.limit(100).fields(name,id)", HttpMethod.GET, ProfileCallback);
+			if (mProfileRetries++ < 3) {
+				FB.API("/me?fields=id,name,friends.limit(100).fields(name,id)", HttpMethod.GET, ProfileCallback);
+			}
 		}
 		else {
 			Debug.Log (result.RawResult);

@@ -17,6 +17,8 @@ public class FBTopListScript : MonoBehaviour {
 	
 	GameObject mHasLoginPart;
 	
+	GameObject mInviteLongGo;
+	
 	List<RankInfo> mRankInfoList = new List<RankInfo>();
 	
 	int mLevelNum;
@@ -53,9 +55,13 @@ public class FBTopListScript : MonoBehaviour {
 		}
 		
 		mRankInfoList.Clear ();
-		// Old rows are destroyed so a rebuild after a score sync does not duplicate them.
+		// Old rows and the long invite are destroyed so a rebuild after a score sync does not
+		// duplicate them.
 		foreach (Transform child in scrollContent) {
 			GameObject.Destroy(child.gameObject);
+		}
+		if (mInviteLongGo != null) {
+			GameObject.Destroy(mInviteLongGo);
 		}
 
 		foreach (var item in SynDataHandler.instance.friendScores) {
@@ -97,6 +103,7 @@ public class FBTopListScript : MonoBehaviour {
 				OnInviteClicked();
 			});
 			itemGo.transform.SetParent(mHasLoginPart.transform, false);
+			mInviteLongGo = itemGo;
 			return;
 		}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// One row of levelDropParam: move count, seven element drop weights normalised to fractions,
@@ -82,25 +83,25 @@ public class LevelDropParamLoader
             // seven weights are all zero gives NaN.
             float fSum = 0.0f;
             tmp = arr[2];
-            info.fElemProb[0] = float.Parse(tmp);
+            info.fElemProb[0] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[0];
             tmp = arr[3];
-            info.fElemProb[1] = float.Parse(tmp);
+            info.fElemProb[1] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[1];
             tmp = arr[4];
-            info.fElemProb[2] = float.Parse(tmp);
+            info.fElemProb[2] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[2];
             tmp = arr[5];
-            info.fElemProb[3] = float.Parse(tmp);
+            info.fElemProb[3] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[3];
             tmp = arr[6];
-            info.fElemProb[4] = float.Parse(tmp);
+            info.fElemProb[4] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[4];
             tmp = arr[7];
-            info.fElemProb[5] = float.Parse(tmp);
+            info.fElemProb[5] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[5];
             tmp = arr[8];
-            info.fElemProb[6] = float.Parse(tmp);
+            info.fElemProb[6] = float.Parse(tmp, CultureInfo.InvariantCulture);
             fSum += info.fElemProb[6];
 
 
@@ -113,16 +114,16 @@ public class LevelDropParamLoader
                 info.fElemProb[j] *= fElemAllProb;
             }
             tmp = arr[9];
-            info.fBottleProb = float.Parse(tmp);
+            info.fBottleProb = float.Parse(tmp, CultureInfo.InvariantCulture);
             tmp = arr[10];
-            info.fStar1Score = float.Parse(tmp);
+            info.fStar1Score = float.Parse(tmp, CultureInfo.InvariantCulture);
             tmp = arr[11];
-            info.fStar2Score = float.Parse(tmp);
+            info.fStar2Score = float.Parse(tmp, CultureInfo.InvariantCulture);
             tmp = arr[12];
-            info.fStar3Score = float.Parse(tmp);
+            info.fStar3Score = float.Parse(tmp, CultureInfo.InvariantCulture);
             
             tmp = arr[13];
-            info.fTotalScore = float.Parse(tmp);
+            info.fTotalScore = float.Parse(tmp, CultureInfo.InvariantCulture);
 
             // A repeated level ID makes Dictionary.Add throw, which aborts the rest of the load.
             m_mapLevelDropParams.Add(info.nLevelID, info);

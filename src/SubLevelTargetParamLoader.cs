@@ -39,8 +39,9 @@ public class SubLevelTargetParamLoader
         string str = binAsset.text;
 
         string[] lines = str.Split(new char[] { '\n' });
-        // Here the '\r' fallback triggers below ten lines, not three as in the other loaders.
-        if (lines.Length < 10)
+        // Here the '\r' fallback triggers below ten lines, not three as in the other loaders, and
+        // only for text that has carriage returns.
+        if (lines.Length < 10 && str.IndexOf('\r') >= 0)
         {
             lines = str.Split(new char[] { '\r' });
         }
@@ -53,11 +54,12 @@ public class SubLevelTargetParamLoader
                 continue;
             string[] arr = line.Split(new char[] { ',' });
             int nArrLen = arr.Length;
-            // A wrong column count is only logged. A row shorter than 6 columns then throws on the
-            // missing index.
+            // A wrong column count is logged. A row shorter than 6 columns is then skipped.
             if (nArrLen != 6)
             {
                 CookieLog.Log("Init()--error??? (SubLevelTargetParamLoader)");
+                if (nArrLen < 6)
+                    continue;
             }
             SUBLEVELTARGET info = new SUBLEVELTARGET();
             string strRowKey = string.Empty;

@@ -16,7 +16,7 @@ namespace Analytics
         {
             get
             {
-                // After any instance is destroyed this stays null, and no new object is created.
+                // After the singleton is destroyed this stays null, and no new object is created.
                 if (s_IsDestroyed)
                 {
                     return null;
@@ -33,6 +33,10 @@ namespace Analytics
 
                         s_Instance = go.AddComponent(typeof(T)) as T;
                     }
+                    else
+                    {
+                        DontDestroyOnLoad(s_Instance.gameObject);
+                    }
                 }
 
                 return s_Instance;
@@ -41,6 +45,12 @@ namespace Analytics
 
         protected virtual void OnDestroy()
         {
+            // Only the singleton itself ends it; a destroyed copy leaves it alone.
+            if (s_Instance != this)
+            {
+                return;
+            }
+
             if (s_Instance)
             {
                 Destroy(s_Instance);

@@ -34,6 +34,35 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void FailingProfileQueryIsRetriedThreeTimes()
+	{
+		using (GameRun run = new GameRun("1001"))
+		{
+			run.Start();
+			string printed = GameRun.Printed(() =>
+			{
+				FBHandler.instance.Login();
+				File.WriteAllText(Environment.GetEnvironmentVariable("FB_DATA"), "{\"users\":{}}");
+				Engine.Run(2f);
+			});
+			Assert.Equal(4, printed.Split("Unsupported request").Length - 1);
+		}
+	}
+
+	[Fact]
+	public void AnalyticsSingletonOutlivesADestroyedCopy()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Start();
+			Analytics.Flurry flurry = Analytics.Flurry.Instance;
+			UnityEngine.Object.Destroy(new GameObject("copy").AddComponent<Analytics.Flurry>());
+			Engine.Run(0.1f);
+			Assert.Same(flurry, Analytics.Flurry.Instance);
+		}
+	}
+
+	[Fact]
 	public void FailedLoginHidesTheOverlayAndStays()
 	{
 		using (GameRun run = new GameRun())
