@@ -412,6 +412,8 @@ public class MapTests
 		using (GameRun run = new GameRun())
 		{
 			run.OpenMap();
+			int width = Screen.width, height = Screen.height;
+			float widthUnit = Config.ScreenWidthUnit;
 			Screen.width = 768;
 			Screen.height = 1024;
 			try
@@ -422,9 +424,9 @@ public class MapTests
 			}
 			finally
 			{
-				Screen.width = 720;
-				Screen.height = 1280;
-				Config.ScreenWidthUnit = 9.4f;
+				Screen.width = width;
+				Screen.height = height;
+				Config.ScreenWidthUnit = widthUnit;
 				MultiScreenScript.instance = null;
 			}
 		}
