@@ -25,11 +25,11 @@ public class ClimbBonusRewardScript : PopPanel
         if (goCache != null)
         {
             // The cached object is cloned, so the cached copy stays untouched.
-            go = Instantiate(goCache) as GameObject;
+            go = Instantiate(goCache);
         }
         else
         {
-            go = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ClimbBonusRewardPanel")) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ClimbBonusRewardPanel"));
         }
         Transform menusParent = parent;
         // A popPanelCanvas child of the parent is used when present.

@@ -32,11 +32,11 @@ public class ClimbFailedScript : PopPanel
         GameObject go = null;
         if (goCache != null)
         {
-            go = Instantiate(goCache) as GameObject;
+            go = Instantiate(goCache);
         }
         else
         {
-            go = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ClimbFailedPanel")) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ClimbFailedPanel"));
         }
         Transform menusParent = parent;
         Transform popParent = parent.Find("popPanelCanvas");

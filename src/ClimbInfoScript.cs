@@ -23,11 +23,11 @@ public class ClimbInfoScript : PopPanel
         GameObject go = null;
         if (goCache != null)
         {
-            go = Instantiate(goCache) as GameObject;
+            go = Instantiate(goCache);
         }
         else
         {
-            go = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ClimbInfoPanel")) as GameObject;
+            go = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ClimbInfoPanel"));
         }
         Transform menusParent = parent;
         Transform popParent = parent.Find("popPanelCanvas");

@@ -23,7 +23,7 @@ public class DailyBonusScript : MonoBehaviour {
 
 	public static void CreateAndShow(Transform parent) {
 		GameObject popPanelPrefab = Resources.Load<GameObject>("prefabs/Panel/DailyBonusPanel");
-		GameObject rewardPanel = GameObject.Instantiate(popPanelPrefab) as GameObject;
+		GameObject rewardPanel = GameObject.Instantiate(popPanelPrefab);
 
 		Transform newP = parent;
 		Transform p2 = parent.Find ("popPanelCanvas");

@@ -60,7 +60,7 @@ public class MultiScreenScript : MonoBehaviour
 	
 	private void AdapterScreen ()
 	{
-		float aspect = (float)Screen.height/(float)Screen.width;
+		float aspect = Screen.height/(float)Screen.width;
 		
 		CanvasScaler[] scalers = FindObjectsOfType(typeof(CanvasScaler)) as CanvasScaler[];
 		

@@ -13,9 +13,9 @@ public class RefillHeartScript : PopPanel {
 		GameObject go = PopPanelCache.getCachePopPanelGO("RefillHeartPanel");
 		GameObject panelGo = null;
 		if (go != null) {
-			panelGo = Instantiate(go) as GameObject;
+			panelGo = Instantiate(go);
 		} else {
-			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/RefillHeartPanel")) as GameObject;
+			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/RefillHeartPanel"));
 		}
 		Transform targetParent = parent;
 		Transform t = parent.Find("popPanelCanvas");

@@ -281,7 +281,7 @@ public class SelectLevelScript : MonoBehaviour
 				break;
 	        }
 
-	        string strInfo = string.Format("{0:00}:{1:00}:{2:00}", (int)timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+	        string strInfo = string.Format("{0:00}:{1:00}:{2:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
 			if(timeSpan.Days == 2)
 				strInfo = "3 days left";
 			else if(timeSpan.Days == 1)

@@ -33,9 +33,9 @@ public class SendMessagesScript : PopPanel {
 		GameObject go = PopPanelCache.getCachePopPanelGO("MessagesPanel");
 		GameObject panelGo = null;
 		if (go != null) {
-			panelGo = Instantiate(go) as GameObject;
+			panelGo = Instantiate(go);
 		} else {
-			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/MessagesPanel")) as GameObject;
+			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/MessagesPanel"));
 		}
 		Transform targetParent = parent;
 		Transform t = parent.Find("popPanelCanvas");
@@ -74,7 +74,7 @@ public class SendMessagesScript : PopPanel {
 
 			mMessages.Add(msg);
 
-			RectTransform rt = Instantiate(messageButtonPrefab).GetComponent<RectTransform>() as RectTransform;
+			RectTransform rt = Instantiate(messageButtonPrefab).GetComponent<RectTransform>();
 			rt.SetParent(scrollContent.transform, false);
 			// Rows stack downward from a 5-unit top margin: row 0 at -5, row 1 at -125.
 			rt.anchoredPosition = new Vector2(0.0f, (-5 - messageRectHeight * i));

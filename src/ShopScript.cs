@@ -14,9 +14,9 @@ public class ShopScript : PopPanel {
 		GameObject go = PopPanelCache.getCachePopPanelGO("ShopPanel");
 		GameObject panelGo = null;
 		if (go != null) {
-			panelGo = Instantiate(go) as GameObject;
+			panelGo = Instantiate(go);
 		} else {
-			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ShopPanel")) as GameObject;
+			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/ShopPanel"));
 		}
 		Transform targetParent = parent;
 		Transform t = parent.Find("popPanelCanvas");

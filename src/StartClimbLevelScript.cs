@@ -34,11 +34,11 @@ public class StartClimbLevelScript : PopPanel
         GameObject panelGo = null;
         if (go != null)
         {
-            panelGo = Instantiate(go) as GameObject;
+            panelGo = Instantiate(go);
         }
         else
         {
-            panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/StartClimbLevelPanel")) as GameObject;
+            panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/StartClimbLevelPanel"));
         }
         Transform targetParent = parent;
         Transform t = parent.Find("popPanelCanvas");

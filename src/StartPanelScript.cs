@@ -44,9 +44,9 @@ public class StartPanelScript : PopPanel {
 		GameObject go = PopPanelCache.getCachePopPanelGO("StartPanel");
 		GameObject panelGo = null;
 		if (go != null) {
-			panelGo = Instantiate(go) as GameObject;
+			panelGo = Instantiate(go);
 		} else {
-			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/StartPanel")) as GameObject;
+			panelGo = Instantiate(Resources.Load<GameObject>("prefabs/Panel/StartPanel"));
 		}
 		Transform targetParent = parent;
 		Transform t = parent.Find("popPanelCanvas");
