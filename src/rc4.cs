@@ -56,7 +56,7 @@ class RC4
 
             k = mybox[(mybox[j] + mybox[t]) % 256];
 
-            cipherByte[i] = (byte)(((int)data[i]) ^ (int)k);
+            cipherByte[i] = (byte)(data[i] ^ k);
             i = i + 1;
         }
 
