@@ -179,7 +179,7 @@ public class EffectCache : MonoBehaviour
 					break;
 				}
 				
-				GameObject newEffectObj = (GameObject) GameObject.Instantiate(effectLoadObj, pos, Quaternion.identity);
+				GameObject newEffectObj = GameObject.Instantiate(effectLoadObj, pos, Quaternion.identity);
 				newEffectObj.transform.SetParent(m_objEffectCacheDir.transform, false);
 				
 				newEffectScript = newEffectObj.AddComponent<ParticleEffectObj>();

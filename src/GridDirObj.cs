@@ -105,7 +105,7 @@ public class GridDirPrefab : MonoBehaviour
 
     public static GridDirPrefab Create(GameObject prefab, Grid grid0, Vector3 pos)
     {
-        GameObject p = Instantiate(prefab, pos, Quaternion.identity) as GameObject;
+        GameObject p = Instantiate(prefab, pos, Quaternion.identity);
         GridDirPrefab c = p.AddComponent<GridDirPrefab>();
         c.Init(grid0);
         // This is set before Start runs, so the first reset already has the right start position.

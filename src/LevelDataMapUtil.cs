@@ -191,8 +191,7 @@ public class LevelDataMapUtil : MonoBehaviour
 			}
 			else	// dongtaiRun,最大不应该超过3个大board
 			{
-				float centx = 4f;  // 步骤结束后移动到第一个绳子所在的大board
-				float centy = 4f;
+				float centy = 4f;  // 步骤结束后移动到第一个绳子所在的大board
 				
 				Vector3 vecBegin, vecStart;
 				
@@ -406,7 +405,7 @@ public class LevelDataMapUtil : MonoBehaviour
 				tile.m_nCol = nCol;
 				tile.m_dirTag = string.Empty;
 				
-				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace( new Vector2( (float)nCol, (float)nRow ));
+				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace( new Vector2(nCol, nRow));
 				tile.gameObject.transform.position = pos;
 				
 				newLayer.Tiles[ index ] = tile;
@@ -516,7 +515,7 @@ public class LevelDataMapUtil : MonoBehaviour
 					tile.m_nCol = nCol;
 					tile.m_dirTag = string.Empty;
 					
-					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((float)nCol, (float)nRow));
+					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(nCol, nRow));
 					tile.gameObject.transform.position = pos;
 					
 					newLayer.Tiles[index] = tile;
@@ -713,7 +712,7 @@ public class LevelDataMapUtil : MonoBehaviour
 				int nRow = tileParam.nRow;
 				int nCol = tileParam.nCol;
 				string strTag = tileParam.strTag;
-				int index = (int)(nRow * tileMap.m_nTotalMapWidth + nCol);
+				int index = nRow * tileMap.m_nTotalMapWidth + nCol;
 				
 				Tile tile = SodaUtil.getTileByTag(strTag);
 				
@@ -727,7 +726,7 @@ public class LevelDataMapUtil : MonoBehaviour
 				tile.m_nCol = nCol;
 				tile.m_dirTag = string.Empty;
 				
-				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((float)nCol, (float)nRow));
+				Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(nCol, nRow));
 				tile.gameObject.transform.position = pos;
 				
 				newLayer.Tiles[index] = tile;
@@ -1135,8 +1134,7 @@ public class LevelDataMapUtil : MonoBehaviour
 			return;
 		}
 
-		float centx = 4f;  // 步骤结束后移动到第一个绳子所在的大board
-		float centy = 4f;
+		float centy = 4f;  // 步骤结束后移动到第一个绳子所在的大board
 
 		int nTotalMapWidth = m_curTileMap.m_nTotalMapWidth;
 		int nTotalMapHeight = m_curTileMap.m_nTotalMapHeight;
@@ -1264,7 +1262,7 @@ public class LevelDataMapUtil : MonoBehaviour
 					dirTile.m_dirTag = dirTag;
 					
 					//update position to matrix
-					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((float)x, (float)y));
+					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(x, y));
 					dirTile.gameObject.transform.position = pos;
 					
 					dirTileLayer.Tiles[nTileIndex] = dirTile;
@@ -1500,7 +1498,7 @@ public class LevelDataMapUtil : MonoBehaviour
 					curTile.m_dirTag = dirTag;
 					
 					//update position to matrix
-					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((float)x, (float)y));
+					Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(x, y));
 					curTile.gameObject.transform.position = pos;
 					
 					// The tile goes into the layer before the check, because the match test reads

@@ -33,7 +33,7 @@ public class LightningBolt : MonoBehaviour {
     {
         Vector3 pos = startTile.transform.position;
         GameObject effectGo = Resources.Load<GameObject>("prefabs/effects/LightBolt");
-        GameObject go = GameObject.Instantiate(effectGo, pos, Quaternion.identity) as GameObject;
+        GameObject go = GameObject.Instantiate(effectGo, pos, Quaternion.identity);
 		go.transform.SetParent(parent, false);
 		LightningBolt	bolt = go.GetComponent<LightningBolt>();
         bolt.m_startPos = startTile.transform.position;
@@ -118,7 +118,7 @@ public class LightningBolt : MonoBehaviour {
 		float perlinDeltaTime3 = (Time.time) * 2.5564f;
 
 		for (int i = 0; i < amt; i ++) {
-			Vector3 pos = startPos + delta * i / (float)amt;
+			Vector3 pos = startPos + delta * i / amt;
 			
 			float effectAmountBasedOnDistance = 1;
 			// The last 10 particles fade their x and y jitter linearly toward zero at the tip.

@@ -106,10 +106,10 @@ public class ParticleEffectObj : MonoBehaviour {
 		ParticleEffectObj particleEffectAdd = null;
 		if (go != null)
 		{
-			GameObject node = Instantiate(go, new Vector3(posTile.x,posTile.y,-5.0f), Quaternion.identity) as GameObject;
+			GameObject node = Instantiate(go, new Vector3(posTile.x,posTile.y,-5.0f), Quaternion.identity);
 			node.SetActive(true);
 			
-			particleEffectAdd = (ParticleEffectObj)node.AddComponent<ParticleEffectObj>();
+			particleEffectAdd = node.AddComponent<ParticleEffectObj>();
 			Animator ator_current = node.GetComponent<Animator>();
 			int nVerticalHash = Animator.StringToHash("nVertical");
 			ator_current.SetInteger(nVerticalHash,nVertical);
@@ -688,8 +688,8 @@ public class ParticleEffectObj : MonoBehaviour {
 		
 		if (goEffect != null) 
 		{
-			GameObject node = Instantiate(goEffect, new Vector3(posEffect.x,posEffect.y,-5.0f), Quaternion.identity) as GameObject;
-			particleEffect = (ParticleEffectObj)node.AddComponent<ParticleEffectObj>();
+			GameObject node = Instantiate(goEffect, new Vector3(posEffect.x,posEffect.y,-5.0f), Quaternion.identity);
+			particleEffect = node.AddComponent<ParticleEffectObj>();
 			particleEffect.m_bNoNeedUpdateEffect = true;
 			particleEffect.m_effectGo = node;
 			
@@ -793,11 +793,11 @@ public class ParticleEffectObj : MonoBehaviour {
 		
 		if (goEffect != null) 
 		{
-			GameObject node = Instantiate(goEffect, new Vector3(posEffect.x,posEffect.y,-5.0f), Quaternion.identity) as GameObject;
+			GameObject node = Instantiate(goEffect, new Vector3(posEffect.x,posEffect.y,-5.0f), Quaternion.identity);
 			
 			node.transform.SetParent(parent, false);
 			
-			particleEffect = (ParticleEffectObj)node.AddComponent<ParticleEffectObj>();
+			particleEffect = node.AddComponent<ParticleEffectObj>();
 			particleEffect.m_bNoNeedUpdateEffect = true;
 			particleEffect.m_effectGo = node;
 		}

@@ -19,7 +19,7 @@ public class WheelEffectObj : MonoBehaviour {
         Vector3 pos = effectTile.gameObject.transform.position;
         // The offset puts the effect half a unit right of and below the tile origin. z -5 keeps it
         // in front of the board.
-        GameObject go = Instantiate(Resources.Load<GameObject>("prefabs/effects/wheel_anim"), new Vector3(pos.x+0.5f, pos.y-0.5f, -5), Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(Resources.Load<GameObject>("prefabs/effects/wheel_anim"), new Vector3(pos.x+0.5f, pos.y-0.5f, -5), Quaternion.identity);
         // Passing false reads the spawn values as local coordinates. Update rewrites the world
         // position on the next frame anyway.
         go.transform.SetParent( LevelDataMapUtil.instance.m_objEffectDir.transform, false);

@@ -317,8 +317,6 @@ namespace SODA
                 return false;
             }
 
-            bool b1 = false;
-            bool b2 = false;
             int nRandom = Random.Range(0, 100);
             string strElemType = string.Empty;
             int nCurLevelNutNum = 0;
@@ -1994,7 +1992,6 @@ namespace SODA
 		public static void dropOldElement_oldFunc() 
 		{
 			m_tileMapInstance.m_acrossVector.Clear();
-			int nTest = 0;
 			TileLayer tileLayer = getLayerByName("elem");
 			foreach (string strKey in m_tileMapInstance.m_dictTilesDir.Keys)
 			{
@@ -2047,7 +2044,6 @@ namespace SODA
 			
             TileLayer layerSoda = getLayerByName("soda");
 			int nThrowRandom = Random.Range( 3, 6 );
-			int nThrowNumNow = 0;
 			bool bGameRunningFlag = true;
 			if ( m_tileMapInstance.m_enumGameStatus != enumGameStatus.STATUS_RUNNING )
 			{
@@ -2125,21 +2121,15 @@ namespace SODA
 					
 					string strElemType;
 					Tile randomTile = null;
-					bool bNutFlag = false;
 					if ( tileLayerNut != null )
 					{
 						Tile nutTile = tileLayerNut.Tiles[ nGridIndex ];
 						if ( nutTile != null && nutTile.tag == "nutIn" )
 						{
-							bool bGetNutFlag = getRandomNutTile( out randomTile, col ); 
-							if ( bGetNutFlag )
-							{
-								bNutFlag = true;
-							}
+							getRandomNutTile( out randomTile, col ); 
 						}
 					}
 					
-					bool bCloseProbTile = false;
 					// The probability layer is only rolled while the game is running and no nut
 					// was produced. The roll is a percentage: a value of 30 spawns the custom tile
 					// when Random.Range(0,100) returns 0 to 29.
@@ -2163,7 +2153,6 @@ namespace SODA
 							int nRandom = Random.Range( 0, 100 );
 							if ( nRandom < nAddVal )
 							{
-								bCloseProbTile = true;
 								enumPROPTYPE enumPropType; 
 								string strElemTag = getDropTileTagByCustomProbTag( strCustomProbTag, out enumPropType );
 								strElemType = strElemTag;
@@ -2242,7 +2231,6 @@ namespace SODA
 			
             TileLayer layerSoda = getLayerByName("soda");
 			int nThrowRandom = Random.Range( 3, 6 );
-			int nThrowNumNow = 0;
 			bool bGameRunningFlag = true;
 			if ( m_tileMapInstance.m_enumGameStatus != enumGameStatus.STATUS_RUNNING  )
 			{
@@ -2311,21 +2299,15 @@ namespace SODA
 					
 					string strElemType;
 					Tile randomTile = null;
-					bool bNutFlag = false;
 					if ( tileLayerNut != null )
 					{
 						Tile nutTile = tileLayerNut.Tiles[ nGridIndex ];
 						if ( nutTile != null && nutTile.tag == "nutIn" )
 						{
-							bool bGetNutFlag = getRandomNutTile( out randomTile, col ); 
-							if ( bGetNutFlag )
-							{
-								bNutFlag = true;
-							}
+							getRandomNutTile( out randomTile, col ); 
 						}
 					}
 					
-					bool bCloseProbTile = false;
 					if ( tileLayerProb != null && randomTile == null && bGameRunningFlag )
 					{
 						Tile probTile = tileLayerProb.Tiles[ nGridIndex ];
@@ -2344,7 +2326,6 @@ namespace SODA
 							int nRandom = Random.Range( 0, 100 );
 							if ( nRandom < nAddVal )
 							{
-								bCloseProbTile = true;
 								enumPROPTYPE enumPropType; 
 								string strElemTag = getDropTileTagByCustomProbTag( strCustomProbTag, out enumPropType );
 								randomTile = getTileByTag(strElemTag);
@@ -4067,7 +4048,6 @@ namespace SODA
 
 			bTargetFlag = LevelDataMapUtil.instance.isTargetType( "net" );
 			int nMaxCount = 0;
-			bool bFindFlag = false;
 			if ( bTargetFlag == true )
 			{
 				getAllTilesByLayerName("net", out tiles);
@@ -4078,7 +4058,6 @@ namespace SODA
 					tile = tiles[i];
 					if ( isTileFishTargetEnable( tile ) )
 					{
-						bFindFlag = true;
 						return enumTILETYPE.TileType_NET;
 					}
 				}
@@ -4095,7 +4074,6 @@ namespace SODA
                     tile = tiles[i];
                     if (isTileFishTargetEnable(tile))
                     {
-                        bFindFlag = true;
                         return enumTILETYPE.TileType_NETTERRAIN;
                     }
                 }
@@ -4113,7 +4091,6 @@ namespace SODA
                     tile = tiles[i];
                     if (isTileFishTargetEnable(tile))
                     {
-                        bFindFlag = true;
                         return enumTILETYPE.TileType_COC;
                     }
                 }
@@ -4130,7 +4107,6 @@ namespace SODA
                     tile = tiles[i];
                     if (isTileFishTargetEnable(tile))
                     {
-                        bFindFlag = true;
                         return enumTILETYPE.TileType_COOKIE;
                     }
                 }
@@ -4147,7 +4123,6 @@ namespace SODA
                     tile = tiles[i];
                     if (isTileFishTargetEnable(tile))
                     {
-                        bFindFlag = true;
                         return enumTILETYPE.TileType_ICE;
                     }
                 }
@@ -4168,7 +4143,6 @@ namespace SODA
 						bool bTargetFlag2 = LevelDataMapUtil.instance.isTargetType( tile.m_strTag );
 						if ( bTargetFlag2 == true )
 						{
-							bFindFlag = true;
 							return enumTILETYPE.TileType_ELEM;
 						}
 					}
@@ -4186,7 +4160,6 @@ namespace SODA
                     tile = tiles[i];
                     if (isTileFishTargetEnable(tile))
                     {
-                        bFindFlag = true;
                         return enumTILETYPE.TileType_TRANCE;
                     }
                 }
@@ -4203,7 +4176,6 @@ namespace SODA
                     tile = tiles[i];
                     if (isTileFishTargetEnable(tile))
                     {
-                        bFindFlag = true;
                         return enumTILETYPE.TileType_BUBBLE;
                     }
                 }
@@ -4227,7 +4199,6 @@ namespace SODA
 						    bIsJamFlag = SodaJamUtil.isJamGrid(nKey);
                             if (bIsJamFlag)
                             {
-						    	bFindFlag = true;
 						    	return enumTILETYPE.TileType_ELEM;
                             }
                         }
@@ -4236,7 +4207,6 @@ namespace SODA
                             bIsJamFlag = SodaJamUtil.isCanGrowJam(nKey);
                             if (bIsJamFlag)
                             {
-						    	bFindFlag = true;
 						    	return enumTILETYPE.TileType_ELEM;
                             }
                         }
@@ -4261,7 +4231,6 @@ namespace SODA
                             if (bIsJamFlag)
                             {
 						    	tile = null;
-						    	bFindFlag = true;
 						    	posTarget = GetGridIndexPosInWorldSpace( new Vector2( j, i ) );
                                 Tile tileDirEx = tileLayerDir.Tiles[nKey];
                                 tileDirEx.m_bFishTarget = true;
@@ -4274,7 +4243,6 @@ namespace SODA
                             if (bIsJamFlag && bIsJamFlag2 == true )
                             {
 								tile = null;
-						    	bFindFlag = true;
 						    	posTarget = GetGridIndexPosInWorldSpace( new Vector2( j, i ) );
                                 Tile tileDirEx = tileLayerDir.Tiles[nKey];
                                 tileDirEx.m_bFishTarget = true;

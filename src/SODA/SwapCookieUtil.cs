@@ -532,25 +532,19 @@ namespace SODA
             TileLayer netLayer = SodaUtil.getLayerByName("net");
             TileLayer transLayer = SodaUtil.getLayerByName("trans");
             TileLayer netTerrainLayer = SodaUtil.getLayerByName("netTerrain");
-            bool bDesElem = true;	//desTile是元素块
-            Tile elemTile = srcTile;
-            Tile propTile = desTile;
-            string elemStr = srcTileTag;
-            string propStr = desTileTag;
-            // The roles are switched when des is the 5, so elemTile always refers to the 5 prop
-            // and propTile to the plain element. The names read backwards to their use.
+            Tile propTile = srcTile;
+            Tile elemTile = desTile;
+            // The roles are switched when des is the 5, so propTile always refers to the 5 prop
+            // and elemTile to the plain element.
             if (desTileTag == "elem_5")
             {
-                elemStr = desTileTag;
-                bDesElem = false;
-                elemTile = desTile;
-                propTile = srcTile;
-                propStr = srcTileTag;
+                propTile = desTile;
+                elemTile = srcTile;
             }
             if (enumPropType == enumPROPTYPE.PropType_5)
             {
                 enumParticleEffectType enumEffectType = enumParticleEffectType.EnumPSEffectType_PROP5_ENERGY;
-                ParticleEffectObj pEffect = ParticleEffectObj.CreateAndShow(elemTile, enumEffectType);
+                ParticleEffectObj pEffect = ParticleEffectObj.CreateAndShow(propTile, enumEffectType);
                 TileMap.GetInstance().m_bGridStableFlag = false;
                 TileMap.GetInstance().m_bCheckUseProp5 = true;
             
@@ -573,7 +567,7 @@ namespace SODA
                             // subtag is cleared when it is created, are never targets.
                             if (pTile.m_strSamekindSubTag != string.Empty)
                             {
-                                if (pTile.m_strSamekindSubTag == propTile.m_strSamekindSubTag)
+                                if (pTile.m_strSamekindSubTag == elemTile.m_strSamekindSubTag)
                                 {
                                     //cookie,coc,trans需要独立判断
                                     Tile pTile1 = cookieLayer.Tiles[key];
@@ -592,7 +586,7 @@ namespace SODA
                                     {
                                         continue;
                                     }
-                                    TileMap.GetInstance().delayUseProp5(elemTile, pTile, fDelayTime);//5消这些元素块
+                                    TileMap.GetInstance().delayUseProp5(propTile, pTile, fDelayTime);//5消这些元素块
                                     SodaJamUtil.checkProp5TargetJamEnable(srcTile, desTile, pTile);//check冻结
                                 }
                             }                                
@@ -601,16 +595,16 @@ namespace SODA
                     }
 
                 }     
-                propTile.m_bStableFlag = false;
+                elemTile.m_bStableFlag = false;
                 // Both tiles stay unstable until the 5 clearing effect and the delay have
                 // finished.
-                TileMap.GetInstance().delaySetElemStableFlag((SodaUtil.m_fProp5Time + fDelayTime), propTile);
-                elemTile.m_bStableFlag = false;
                 TileMap.GetInstance().delaySetElemStableFlag((SodaUtil.m_fProp5Time + fDelayTime), elemTile);
-                elemTile.m_nRemoveType = 3;
-                elemTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
-                LTDescr pMoveTo = LeanTween.scale(elemTile.gameObject, new Vector3(1.1f, 1.1f, 1.0f), (SodaUtil.m_fProp5Time + fDelayTime));
-                pMoveTo.setOnComplete(TileMap.GetInstance().removeProp5).setOnCompleteParam(elemTile.gameObject); 
+                propTile.m_bStableFlag = false;
+                TileMap.GetInstance().delaySetElemStableFlag((SodaUtil.m_fProp5Time + fDelayTime), propTile);
+                propTile.m_nRemoveType = 3;
+                propTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
+                LTDescr pMoveTo = LeanTween.scale(propTile.gameObject, new Vector3(1.1f, 1.1f, 1.0f), (SodaUtil.m_fProp5Time + fDelayTime));
+                pMoveTo.setOnComplete(TileMap.GetInstance().removeProp5).setOnCompleteParam(propTile.gameObject); 
                 bool bFlagJamSrc = SodaJamUtil.isJamGridByTile(srcTile);
                 bool bFlagJamDes = SodaJamUtil.isJamGridByTile(desTile);
                 if (bFlagJamSrc || bFlagJamDes)
@@ -1615,12 +1609,10 @@ namespace SODA
         {
             TileMap.GetInstance().m_bUseFishPropTime = true;
             Tile pFishTile = srcTile;
-		    bool bIsLeftFish = true;
 		    string srcTag = srcTile.gameObject.tag;
 		    string desTag = desTile.gameObject.tag;
 		    if( desTag.Contains("_fish") )
 		    {
-			    bIsLeftFish = false;
 			    pFishTile = desTile;
 		    }
         
@@ -1730,12 +1722,10 @@ namespace SODA
         {
             TileMap.GetInstance().m_bUseFishPropTime = true;
             Tile pFishTile = srcTile;
-            bool bIsLeftFish = true;
             string srcTag = srcTile.gameObject.tag;
             string desTag = desTile.gameObject.tag;
             if (desTag.Contains("_fish"))
             {
-                bIsLeftFish = false;
                 pFishTile = desTile;
             }
             //小飞鸟
@@ -1857,12 +1847,10 @@ namespace SODA
         {
             TileMap.GetInstance().m_bUseFishPropTime = true;
             Tile pFishTile = srcTile;
-            bool bIsLeftFish = true;
             string srcTag = srcTile.gameObject.tag;
             string desTag = desTile.gameObject.tag;
             if (desTag.Contains("_fish"))
             {
-                bIsLeftFish = false;
                 pFishTile = desTile;
             }
 		    //小飞鸟
@@ -2596,9 +2584,8 @@ namespace SODA
                     if (pTile == null)
                     { continue; }
 
-                    // Despite the name, bIsFalse is true when the tile can move.
-                    bool bIsFalse = pTile.isCanMove();
-                    if (!bIsFalse)
+                    bool bCanMove = pTile.isCanMove();
+                    if (!bCanMove)
                     {
                         continue;
                     }
@@ -2647,8 +2634,8 @@ namespace SODA
 				    {
 					    continue;
 				    }
-                    bool bIsFalse2 = pTile2.isCanMoveProp();
-                    if (bIsFalse2)
+                    bool bCanMoveProp = pTile2.isCanMoveProp();
+                    if (bCanMoveProp)
                     {                    
                         tile1 = pTile;
                         tile2 = pTile2;
@@ -2706,8 +2693,8 @@ namespace SODA
                     if (pTile == null)
                     { continue; }
 
-                    bool bIsFalse = pTile.canDrop();
-                    if (!bIsFalse)
+                    bool bCanDrop = pTile.canDrop();
+                    if (!bCanDrop)
                     {
                         continue;
                     }

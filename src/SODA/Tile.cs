@@ -77,7 +77,7 @@ namespace SODA
 			}
 			// Row-major cell index: row * width + col. For example, width 9, row 2, col 3 gives
 			// 21.
-			int nGridIndex = (int)((TileMap.GetInstance().MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nGridIndex = (int)((TileMap.GetInstance().MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			if (m_bNeedGrowJam)
 			{
 				m_bNeedGrowJam = false;
@@ -320,7 +320,7 @@ namespace SODA
 		public bool isCoveredByTrans()
 		{
 			TileLayer transLayer = SodaUtil.getLayerByName("trans");
-			int nGridIndex = (int)((TileMap.GetInstance().MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nGridIndex = (int)((TileMap.GetInstance().MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			Tile transTile = transLayer.Tiles[nGridIndex];
 			if (transTile != null)
 			{
@@ -433,7 +433,7 @@ namespace SODA
 			{
 				TileLayer coverLayer = SodaUtil.getLayerByName("trans");
 				TileLayer netLayer = SodaUtil.getLayerByName("net");
-				int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+				int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 				Tile transTile = coverLayer.Tiles[nGridIndex];
 				if (transTile != null)
 				{
@@ -441,7 +441,7 @@ namespace SODA
 				}
 				int nRow2 = tile.m_nRow;
 				int nCol2 = tile.m_nCol;
-				int nGridIndex2 = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)nRow2) + (float)nCol2);	//  =(nRow2 * MapSize.x) + nCol2;
+				int nGridIndex2 = (int)((SodaUtil.m_tileMapInstance.MapSize.x * nRow2) + nCol2);	//  =(nRow2 * MapSize.x) + nCol2;
 				Tile transTile2 = coverLayer.Tiles[nGridIndex2];
 				if (transTile2 != null)
 				{
@@ -501,7 +501,7 @@ namespace SODA
 			TileLayer nettleLayer = SodaUtil.getLayerByName("netTerrain");
 			TileLayer transLayer = SodaUtil.getLayerByName("trans");
 			TileLayer cookieLayer = SodaUtil.getLayerByName("cookie");
-			int nGridIndex = (int)((TileMap.GetInstance().MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nGridIndex = (int)((TileMap.GetInstance().MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			if (netLayer.Tiles[nGridIndex] != null)
 			{
 				return false;
@@ -583,7 +583,7 @@ namespace SODA
 		/// </summary>
 		public bool canDrop()
 		{
-			int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			TileLayer elemLayer = SodaUtil.getLayerByName("elem");
 			Tile aboveTile = elemLayer.Tiles[nGridIndex];
 			if (aboveTile != null)
@@ -751,7 +751,7 @@ namespace SODA
 		
 		public void drop(bool bNewFunc)
 		{
-			int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			if (false != SodaUtil.isFishTargetGrid(nGridIndex))
 			{
 				return;
@@ -761,7 +761,7 @@ namespace SODA
 			TileLayer transLayer = SodaUtil.getLayerByName("trans");
 			TileLayer cookieLayer = SodaUtil.getLayerByName("cookie");
 			TileLayer elemLayer = SodaUtil.getLayerByName("elem");
-			int nGridIndex2 = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nGridIndex2 = (int)((SodaUtil.m_tileMapInstance.MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			// elemLayer.Tiles at this index is dereferenced without a null check, so this tile is
 			// expected to already be registered in the elem layer at its own cell.
 			bool bCanNotDrop = netLayer.Tiles[nGridIndex2] != null ||
@@ -888,9 +888,9 @@ namespace SODA
 				}
 				if (bMeta2)
 				{
-					Vector2 LocStart = new Vector2((float)nCol, (float)startRow);
+					Vector2 LocStart = new Vector2(nCol, startRow);
 					Vector2 LocPosStart = SodaUtil.GetGridIndexPosInWorldSpace(LocStart);
-					Vector2 LocEnd = new Vector2((float)nCol, (float)endRow);
+					Vector2 LocEnd = new Vector2(nCol, endRow);
 					Vector2 LocPosEnd = SodaUtil.GetGridIndexPosInWorldSpace(LocEnd);
 					startIdx = i;
 					endIdx = (i + 1);
@@ -933,7 +933,7 @@ namespace SODA
 				Vector2 NextStartLoc = new Vector2(dropPath.ElementAt(endIdx).x, dropPath.ElementAt(endIdx).y + 0.9f);
 				// The index is built from world-space coordinates, so it only serves as a key into
 				// m_mapBugPos and is not used as a real grid cell.
-				int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)NextStartLoc.y) + (float)NextStartLoc.x);  // =((int)MapSize.x * (int)NextStartLoc.y) + (int)NextStartLoc.x;
+				int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * NextStartLoc.y) + NextStartLoc.x);  // =((int)MapSize.x * (int)NextStartLoc.y) + (int)NextStartLoc.x;
 				int nNextOffSetExtend = 0;
 				// Tiles that reuse the same re-entry point are staggered upward by 0.2 per earlier
 				// arrival, capped at 3 steps (0.6). The first arrival stores 0 and gets no offset.
@@ -948,7 +948,7 @@ namespace SODA
 					SodaUtil.m_mapBugPos.Add(nGridIndex, 0);
 				}
 				nNextOffSetExtend = ((nNextOffSetExtend <= 3) ? nNextOffSetExtend : 3);
-				NextStartLoc += new Vector2(0f, (float)nNextOffSetExtend * 0.2f);
+				NextStartLoc += new Vector2(0f, nNextOffSetExtend * 0.2f);
 				m_mapSegMovePaths[nSegIdx].Add(NextStartLoc);
 				for (int l = endIdx; l <= nTotalCount - 1; l++)
 				{
@@ -995,11 +995,11 @@ namespace SODA
 				// Steps that start before the sub-board origin or end at or beyond its end are not
 				// checked for a jump. Note that the current node is then also not appended to any
 				// segment.
-				if (gridStart.x < (float)nSubBoard_StartX || gridStart.y < (float)nSubBoard_StartY)
+				if (gridStart.x < nSubBoard_StartX || gridStart.y < nSubBoard_StartY)
 				{
 					continue;
 				}
-				if (gridEnd.x >= (float)nSubBoard_EndX || gridEnd.y >= (float)nSubBoard_EndY)
+				if (gridEnd.x >= nSubBoard_EndX || gridEnd.y >= nSubBoard_EndY)
 				{
 					continue;
 				}
@@ -1017,26 +1017,26 @@ namespace SODA
 					{
 						Debug.Log("--error!!-- (nStartPreKey<0 || nEndNextKey<0) --");
 					}
-					int nStartPreKeyRow = (int)((float)nStartPreKey / TileMap.GetInstance().MapSize.x);
+					int nStartPreKeyRow = (int)(nStartPreKey / TileMap.GetInstance().MapSize.x);
 					int nStartPreKeyCol = nStartPreKey % (int)TileMap.GetInstance().MapSize.x;
-					int nEndNextKeyRow = (int)((float)nEndNextKey / TileMap.GetInstance().MapSize.x);
+					int nEndNextKeyRow = (int)(nEndNextKey / TileMap.GetInstance().MapSize.x);
 					int nEndNextKeyCol = nEndNextKey % (int)TileMap.GetInstance().MapSize.x;
 					// Each point is mirrored away from its neighbour in the direction chain:
 					// start*2 - pre. This gives one cell past the start on the far side of the
 					// previous key, and one cell before the end on the side away from the next
 					// key. Example: start row 4 with previous key row 3 gives row 5.
-					int nStartRow = (int)(gridStart.y * 2f - (float)nStartPreKeyRow);
-					int nStartCol = (int)(gridStart.x * 2f - (float)nStartPreKeyCol);
-					int nEndRow = (int)(gridEnd.y * 2f - (float)nEndNextKeyRow);
-					int nEndCol = (int)(gridEnd.x * 2f - (float)nEndNextKeyCol);
-					Vector2 LocStart = new Vector2((float)nStartCol, (float)nStartRow);
+					int nStartRow = (int)(gridStart.y * 2f - nStartPreKeyRow);
+					int nStartCol = (int)(gridStart.x * 2f - nStartPreKeyCol);
+					int nEndRow = (int)(gridEnd.y * 2f - nEndNextKeyRow);
+					int nEndCol = (int)(gridEnd.x * 2f - nEndNextKeyCol);
+					Vector2 LocStart = new Vector2(nStartCol, nStartRow);
 					Vector2 LocPosStart = SodaUtil.GetGridIndexPosInWorldSpace(LocStart);
-					Vector2 LocEnd = new Vector2((float)nEndCol, (float)nEndRow);
+					Vector2 LocEnd = new Vector2(nEndCol, nEndRow);
 					Vector2 LocPosEnd = SodaUtil.GetGridIndexPosInWorldSpace(LocEnd);
 					m_mapSegMovePaths[nIndex].Add(LocPosStart);
 					nIndex++;
 					List<Vector2> EndGridPos = new List<Vector2>();
-					int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)LocPosEnd.y) + (float)LocPosEnd.x);    // =((int)MapSize.x * (int)LocPosEnd.y) + (int)LocPosEnd.x;
+					int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * LocPosEnd.y) + LocPosEnd.x);    // =((int)MapSize.x * (int)LocPosEnd.y) + (int)LocPosEnd.x;
 					int nNextOffSetExtend = 0;
 					bool bBugContain = SodaUtil.m_mapBugPos.ContainsKey(nGridIndex);
 					if (bBugContain)
@@ -1051,7 +1051,7 @@ namespace SODA
 					// Staggers repeated arrivals at the same segment start upward by 0.25 each,
 					// capped at 2 steps (0.5).
 					nNextOffSetExtend = ((nNextOffSetExtend <= 2) ? nNextOffSetExtend : 2);
-					LocPosEnd += new Vector2(0f, (float)nNextOffSetExtend * 0.25f);
+					LocPosEnd += new Vector2(0f, nNextOffSetExtend * 0.25f);
 					EndGridPos.Add(LocPosEnd);
 					m_mapSegMovePaths.Add(nIndex, EndGridPos);
 				}
@@ -1289,7 +1289,7 @@ namespace SODA
 			if (curElem != null)
 			{
 				LTDescr moveHandleMove = LeanTween.move(curElem.gameObject, new Vector2(endPos.pos.x, endPos.pos.y), 0.1f).setRepeat(2).setLoopPingPong();
-				moveHandleMove.setOnComplete((Action<object>)SodaUtil.setStableFlag).setOnCompleteParam(curElem.gameObject);
+				moveHandleMove.setOnComplete(SodaUtil.setStableFlag).setOnCompleteParam(curElem.gameObject);
 			}
 		}
 		
@@ -1321,7 +1321,7 @@ namespace SODA
 				enumDropDir dir = SodaUtil.getGridDropDir(tempRow, tempCol);
 				bool bFind = false;
 				Tile tileTmp = elemLayer.Tiles[nGridIndex];
-				int nRow = (int)(nGridIndex / (int)(SodaUtil.m_tileMapInstance.MapSize.x));			//  = nGridIndex / mapPoint.x;
+				int nRow = nGridIndex / (int)(SodaUtil.m_tileMapInstance.MapSize.x);			//  = nGridIndex / mapPoint.x;
 				int nCol = nGridIndex % (int)(SodaUtil.m_tileMapInstance.MapSize.x);					//  = nGridIndex % mapPoint.x;
 				if (tileTmp == null && SodaUtil.isCanDropGrid(nRow, nCol))
 				{
@@ -1359,7 +1359,7 @@ namespace SODA
 				{
 					break;
 				}
-				Vector2 gridNode = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((float)tempCol, (float)tempRow));
+				Vector2 gridNode = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(tempCol, tempRow));
 				if (m_dropPath.Count > 1)
 				{						
 					if (dir == enumDropDir.DropDir_TB)
@@ -1386,7 +1386,7 @@ namespace SODA
 				}
 				else
 				{
-					Vector2 gridStart = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2((float)m_nCol, (float)m_nRow));
+					Vector2 gridStart = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(m_nCol, m_nRow));
 					m_dropPath.Add(gridStart);
 					m_dropPath.Add(gridNode);
 				}
@@ -1416,7 +1416,7 @@ namespace SODA
 			switch (dir)
 			{
 			case enumDropDir.DropDir_TB:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow - 1)) + ((float)tempCol - 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow - 1)) + (tempCol - 1f));		//MapSize.x * nRow + col;
 				// A left neighbour does not exist at column 0, so the row-major index would wrap
 				// to the previous row. It is forced to -1 instead.
 				if (tempCol < 1)
@@ -1439,7 +1439,7 @@ namespace SODA
 				}
 				break;
 			case enumDropDir.DropDir_BT:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow + 1)) + ((float)tempCol - 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow + 1)) + (tempCol - 1f));		//MapSize.x * nRow + col;
 				if (tempCol < 1)
 				{
 					nGridIndex = -1;
@@ -1460,7 +1460,7 @@ namespace SODA
 				}
 				break;
 			case enumDropDir.DropDir_LR:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow - 1)) + ((float)tempCol + 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow - 1)) + (tempCol + 1f));		//MapSize.x * nRow + col;
 				if (tempRow < 1)
 				{
 					nGridIndex = -1;
@@ -1481,7 +1481,7 @@ namespace SODA
 				}
 				break;
 			case enumDropDir.DropDir_RL:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow - 1)) + ((float)tempCol - 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow - 1)) + (tempCol - 1f));		//MapSize.x * nRow + col;
 				if (tempRow < 1)
 				{
 					nGridIndex = -1;
@@ -1519,7 +1519,7 @@ namespace SODA
 			switch (dir)
 			{
 			case enumDropDir.DropDir_TB:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow - 1)) + ((float)tempCol + 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow - 1)) + (tempCol + 1f));		//MapSize.x * nRow + col;
 				// The rightmost column has no right neighbour, so the index is forced to -1 to
 				// avoid wrapping into the next row.
 				if (tempCol > SodaUtil.m_tileMapInstance.MapSize.x - 2f)
@@ -1542,7 +1542,7 @@ namespace SODA
 				}
 				break;
 			case enumDropDir.DropDir_BT:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow + 1)) + ((float)tempCol + 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow + 1)) + (tempCol + 1f));		//MapSize.x * nRow + col;
 				if (tempCol > SodaUtil.m_tileMapInstance.MapSize.x - 2f)
 				{
 					nGridIndex = -1;
@@ -1563,7 +1563,7 @@ namespace SODA
 				}
 				break;
 			case enumDropDir.DropDir_LR:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow + 1)) + ((float)tempCol + 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow + 1)) + (tempCol + 1f));		//MapSize.x * nRow + col;
 				if (tempRow > SodaUtil.m_tileMapInstance.MapSize.y - 2f)
 				{
 					nGridIndex = -1;
@@ -1584,7 +1584,7 @@ namespace SODA
 				}
 				break;
 			case enumDropDir.DropDir_RL:
-				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)(tempRow + 1)) + ((float)tempCol - 1f));		//MapSize.x * nRow + col;
+				nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (tempRow + 1)) + (tempCol - 1f));		//MapSize.x * nRow + col;
 				if (tempRow > SodaUtil.m_tileMapInstance.MapSize.y - 2f)
 				{
 					nGridIndex = -1;
@@ -1618,7 +1618,7 @@ namespace SODA
 		{
 			TileLayer elemLayer = SodaUtil.getLayerByName("elem");
 			int nCounts = m_dropPath.Count;
-			int nCurGrid = (int)((SodaUtil.m_tileMapInstance.MapSize.x * (float)m_nRow) + (float)m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
+			int nCurGrid = (int)((SodaUtil.m_tileMapInstance.MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 			elemLayer.Tiles[nCurGrid] = null;
 			Vector2 vLast = m_dropPath.ElementAt(nCounts - 1);
 			Vector2 vLastGrid = SodaUtil.TransformPositionToGridIndex(vLast);

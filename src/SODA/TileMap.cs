@@ -913,7 +913,6 @@ namespace SODA
                 {
                     int nKey = (int)(MapSize.x * j + i);
                     Tile metaTile = metaLayer.Tiles[nKey];
-                    bool bHasMeta = false;
                     if (metaTile != null)
                     {
                         continue;
@@ -3603,7 +3602,6 @@ namespace SODA
 
             if (m_bLevelCanDropNewElem && m_enumGameStatus == enumGameStatus.STATUS_AUTORUN && !m_bUseFishPropTime)
             {
-                float fTime0 = 0.10f;
                 bool bHasPropFlag = false;
                 bool bAutoRowFlag = m_bAutoRowProp && !m_bUseAutoPropFinished && m_fStableTime >= 0.04f;
                 // The first auto-prop pass waits 2.8 s after the cookie blast effect, and later
