@@ -520,8 +520,6 @@ public class GameSceneUIScript : MonoBehaviour {
 	{	
 		for (int i = 0; i < Config.GAMEITEM_KEY.Length; i++)
 		{
-			Button gameItemButton = gameItemContainer.transform.GetChild(i).GetComponent<Button>();
-			
 			Text countText = gameItemContainer.transform.GetChild(i).Find("CountText").GetComponent<Text>();
 			int itemCount = DBHandler.instance.GetGameItemCount(Config.GAMEITEM_KEY[i]);
 			if (itemCount > 0)

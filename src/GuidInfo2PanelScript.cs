@@ -115,8 +115,6 @@ public class GuidInfo2PanelScript : MonoBehaviour {
 
 		LevelDataMapUtil.instance.m_GameSceneUI.setSettingButtonEnable(true);
 
-		TileMap tileMap = LevelDataMapUtil.instance.m_curTileMap;
-
 		Destroy (gameObject);
 	}
 

@@ -37,8 +37,8 @@ public class PopPanel : MonoBehaviour {
 			mClose=true;
 			mPopPanels.Pop ();
 			mAnimator.SetBool (mIsShowHash, false);
-			// The 0.6 s delay lets the hide animation finish before the object is destroyed.
-			Destroy (gameObject, 0.6f);
+			// The delay lets the hide animation finish before the object is destroyed.
+			Destroy (gameObject, Config.PANEL_DESTROY_DELAY);
 		}
 	}
 

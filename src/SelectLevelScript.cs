@@ -419,7 +419,6 @@ public class SelectLevelScript : MonoBehaviour
 			scrollContent.anchoredPosition = mScrollContentPosition.Value;
 		}
 
-		Vector2 avatarPos = mLevelsPosition[maxPassedLevel];
 		selfAvatarRectTransform.anchoredPosition = mLevelsPosition[maxPassedLevel] + kAvatarOffset;
 		selfAvatarRectTransform.SetAsLastSibling();
 		RawImage avatarImage = selfAvatarRectTransform.Find("AvatarImage").GetComponent<RawImage>();
