@@ -269,7 +269,6 @@ public class DBHandler : MonoBehaviour
 	//完全补满体力
 	public void refillAllHeart()
 	{
-		int lastCalLifeSec = (int)mData["updatelifeSec"];
 		int maxLife = (int)mData["maxLife"];
 		int curSec = Util.GetSecondNow();
 		

@@ -141,7 +141,6 @@ public class SynDataHandler : MonoBehaviour
             string fbPlacementIDName = "fbPlacementID";
             string runNormalFlagName = "runNormalFlag";
             
-            int defaultADInterval = Config.DEFAULT_AD_INTERVAL;
             if (config.ContainsKey(fullADName))
             {
                 DBHandler.instance.fullADInterval = (int)config[fullADName];
