@@ -757,8 +757,6 @@ public class ParticleEffectObj : MonoBehaviour {
 		particleEffect.m_enumPSEffectType = effectType;
 		
 		bool bBreath5 = (effectType == enumParticleEffectType.EnumPSEffectType_5ELEMBREATH);
-		bool bNutOut = (effectType == enumParticleEffectType.EnumPSEffectType_NUTOUT);
-		
 		bool bPortalIn = (effectType == enumParticleEffectType.EnumPSEffectType_PORTALIN);
 		bool bPortalOut = (effectType == enumParticleEffectType.EnumPSEffectType_PORTALOUT);
 		

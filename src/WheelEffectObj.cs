@@ -37,8 +37,6 @@ public class WheelEffectObj : MonoBehaviour {
         if (m_effectGo == null)
             return;
         m_enumEffectType = enumWheelEffectType.enumWheelEffectType_Default;
-        string strTag = m_effectTile.tag;
-
         m_animator = m_effectGo.GetComponent<Animator>();
     }
 
