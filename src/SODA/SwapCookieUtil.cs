@@ -1109,10 +1109,10 @@ namespace SODA
                     //左右相邻
                     int nLeftCol = sortTiles[0].m_nCol - 1;
                     int nRightCol = sortTiles[1].m_nCol + 1;
-                    // nUpRow is the row below the lower pair (index minus one), and nDownRow is
-                    // the row above the upper pair.
-                    int nUpRow = sortTiles[0].m_nRow - 1;
-                    int nDownRow = sortTiles[2].m_nRow + 1;
+                    // nDownRow is the row below the lower pair and nUpRow the row above the upper
+                    // pair.
+                    int nDownRow = sortTiles[0].m_nRow - 1;
+                    int nUpRow = sortTiles[2].m_nRow + 1;
                     //左侧
                        
                     if (nLeftCol >= nStartX)
@@ -1128,15 +1128,15 @@ namespace SODA
                         }
                     }
                     
-                    if (nUpRow >= nStartY)
+                    if (nDownRow >= nStartY)
                     {
-                        int nKey = (int)(nUpRow * TileMap.GetInstance().MapSize.x + sortTiles[0].m_nCol);
-                        Tile pUp = layer.Tiles[nKey];
-                        if (pUp != null)
+                        int nKey = (int)(nDownRow * TileMap.GetInstance().MapSize.x + sortTiles[0].m_nCol);
+                        Tile pDown = layer.Tiles[nKey];
+                        if (pDown != null)
                         {
-                            if (pUp.isSameKind(sortTiles[0]))
+                            if (pDown.isSameKind(sortTiles[0]))
                             {
-                                chain.Add(pUp);
+                                chain.Add(pDown);
                             }
                         }
                     }
@@ -1153,15 +1153,15 @@ namespace SODA
                             }
                         }
                     }
-                    if (nUpRow >= nStartY)
+                    if (nDownRow >= nStartY)
                     {
-                        int nKey = (int)(nUpRow * TileMap.GetInstance().MapSize.x + sortTiles[1].m_nCol);
-                        Tile pUp = layer.Tiles[nKey];
-                        if (pUp != null)
+                        int nKey = (int)(nDownRow * TileMap.GetInstance().MapSize.x + sortTiles[1].m_nCol);
+                        Tile pDown = layer.Tiles[nKey];
+                        if (pDown != null)
                         {
-                            if (pUp.isSameKind(sortTiles[1]))
+                            if (pDown.isSameKind(sortTiles[1]))
                             {
-                                chain.Add(pUp);
+                                chain.Add(pDown);
                             }
                         }
                     }
@@ -1177,9 +1177,9 @@ namespace SODA
                             }
                         }
                     }
-                    if (nDownRow < nEndY)
+                    if (nUpRow < nEndY)
                     {
-                        int nKey = (int)(nDownRow * TileMap.GetInstance().MapSize.x + sortTiles[2].m_nCol);	
+                        int nKey = (int)(nUpRow * TileMap.GetInstance().MapSize.x + sortTiles[2].m_nCol);	
                         Tile pUp = layer.Tiles[nKey];
                         if (pUp != null)
                         {
@@ -1201,15 +1201,15 @@ namespace SODA
                             }
                         }
                     }
-                    if (nDownRow < nEndY)
+                    if (nUpRow < nEndY)
                     {
-                        int nKey = (int)(nDownRow * TileMap.GetInstance().MapSize.x + sortTiles[3].m_nCol);	
-                        Tile pRight = layer.Tiles[nKey];
-                        if (pRight != null)
+                        int nKey = (int)(nUpRow * TileMap.GetInstance().MapSize.x + sortTiles[3].m_nCol);	
+                        Tile pUp = layer.Tiles[nKey];
+                        if (pUp != null)
                         {
-                            if (pRight.isSameKind(sortTiles[3]))
+                            if (pUp.isSameKind(sortTiles[3]))
                             {
-                                chain.Add(pRight);
+                                chain.Add(pUp);
                             }
                         }
                     }
