@@ -57,7 +57,7 @@ public class PopPanelCache : MonoBehaviour {
 		
 		m_bInitedFlag = true;
 		
-		string[] array = new string[]{ 	"StartPanel",
+		string[] panelNames = new string[]{ 	"StartPanel",
 										"ShopPanel",
 										"MessagesPanel",
 										"RefillHeartPanel",
@@ -71,14 +71,14 @@ public class PopPanelCache : MonoBehaviour {
 										"FeedbackPanel",
 										"FailedPanel",
 									 };
-		int length = array.Length;
+		int length = panelNames.Length;
 		
 		for(int i = 0; i< length; ++i)
 		{
-			string strPathTmp = array[i];
+			string strPathTmp = panelNames[i];
 			strPathTmp = "prefabs/Panel/" + strPathTmp;
 			GameObject objPanel = Resources.Load(strPathTmp, typeof(GameObject)) as GameObject;
-			m_dictCachePopPanels.Add(array[i], objPanel);
+			m_dictCachePopPanels.Add(panelNames[i], objPanel);
 		}
 	}
 	
