@@ -31,7 +31,7 @@ public class Water2DScript : MonoBehaviour
 	
 	private bool mNormalStatus = true;
 	
-	private bool flag = true;
+	private bool mStartRise = true;
 	
 	private string m_strGuidEffectName = string.Empty;
 
@@ -167,11 +167,11 @@ public class Water2DScript : MonoBehaviour
 	void FixedUpdate()
 	{
 		// Starts the opening wave once, on the first physics step.
-		if (flag == true) 
+		if (mStartRise == true) 
 		{
 			StartCoroutine( Rise() );
 			
-			flag = false;
+			mStartRise = false;
 		}
 
 		if( mNormalStatus == true )

@@ -36,10 +36,9 @@ namespace SODA {
                 return;
             }
 
-            for (int r = 0; r < TileMap.GetInstance().MapSize.x; r ++) {
-                for (int c = 0; c < TileMap.GetInstance().MapSize.y; c ++) {
-                    // Here c is the row and r the column, so grid is built as (row, col).
-                    int nkey = (int)(TileMap.GetInstance().MapSize.x * c + r);
+            for (int c = 0; c < TileMap.GetInstance().MapSize.x; c ++) {
+                for (int r = 0; r < TileMap.GetInstance().MapSize.y; r ++) {
+                    int nkey = (int)(TileMap.GetInstance().MapSize.x * r + c);
                     
                     Tile honeyTile = honeyLayer.Tiles[nkey];
                     if (honeyTile == null) {
@@ -47,7 +46,7 @@ namespace SODA {
                     }
                         
                     HONEYCOMB honeycomb = new HONEYCOMB(false);
-                    honeycomb.grid = new Grid(c, r);
+                    honeycomb.grid = new Grid(r, c);
                     honeycomb.useGrids = new List<Grid>();
                     string strTag = honeyTile.m_strTag;
                     
@@ -73,26 +72,26 @@ namespace SODA {
 
                     float fColomn = 0;
                     float fRow = 0;
-                    int num = 0;
-                    for (int i2 = 0; i2 < honeycomb.width; i2++) {
-                        for (int i1 = 0; i1 < honeycomb.height; i1++) {
-                            // The cells covered start at the anchor and go up in rows (c - i1) and
-                            // right in columns (r + i2). For honeycomb2_1 anchored at row 5, col
-                            // 3, they are (5,3) and (5,4).
-                            Grid usegrid = new Grid(c - i1, r + i2);
+                    int nCellCount = 0;
+                    for (int nColOffset = 0; nColOffset < honeycomb.width; nColOffset++) {
+                        for (int nRowOffset = 0; nRowOffset < honeycomb.height; nRowOffset++) {
+                            // The cells covered start at the anchor and go down in rows (r - nRowOffset)
+                            // and right in columns (c + nColOffset). For honeycomb2_1 anchored at row 5,
+                            // col 3, they are (5,3) and (5,4).
+                            Grid usegrid = new Grid(r - nRowOffset, c + nColOffset);
                             honeycomb.useGrids.Add(usegrid);
                             
-                            fColomn += r + i2;
-                            fRow += c - i1;
-                            num ++;
+                            fColomn += c + nColOffset;
+                            fRow += r - nRowOffset;
+                            nCellCount ++;
                         }
                     }
 
                     // Centre of the covered cells. For the example above it is col 3.5, row 5,
                     // which places the sprite between the two cells. A tag that matches no size
-                    // leaves num at 0, and the division gives NaN.
-                    honeycomb.fCenterCol = fColomn / num;
-                    honeycomb.fCenterRow = fRow / num;
+                    // leaves nCellCount at 0, and the division gives NaN.
+                    honeycomb.fCenterCol = fColomn / nCellCount;
+                    honeycomb.fCenterRow = fRow / nCellCount;
                     
                     m_honeycombs.Add(honeycomb);
 
@@ -154,8 +153,8 @@ namespace SODA {
             for (int i = 0, n = m_honeycombs.Count; i < n; i++) {
                 HONEYCOMB honeycomb = m_honeycombs[i];
                 
-                bool b1 = honeycomb.bFindFlag;
-                if (b1) {
+                bool bFound = honeycomb.bFindFlag;
+                if (bFound) {
                     continue;
                 }
 
@@ -221,8 +220,8 @@ namespace SODA {
             for (int i = 0; i < m_honeycombs.Count; i++) {
                 HONEYCOMB honeycomb = m_honeycombs[i];
                 
-                bool b1 = honeycomb.bFindFlag;
-                if (!b1) {
+                bool bFound = honeycomb.bFindFlag;
+                if (!bFound) {
                     continue;
                 }
                 

@@ -3767,9 +3767,9 @@ namespace SODA
 						while ( true )
 						{
 							int nIndex2 = 0;
-                            bool b1 = bWaterFlag && nRandomIndex2 >= nNutStartLimit;
-                            bool b2 = (!bWaterFlag) && nRandomIndex2 <= nNutEndLimit;
-							if ( b1 || b2 )
+                            bool bWaterInLimit = bWaterFlag && nRandomIndex2 >= nNutStartLimit;
+                            bool bNormalInLimit = (!bWaterFlag) && nRandomIndex2 <= nNutEndLimit;
+							if ( bWaterInLimit || bNormalInLimit )
 							{
 								int nRow2 = tiles2[nRandomIndex2].m_nRow;
 								int nCol2 = tiles2[nRandomIndex2].m_nCol;
@@ -5789,9 +5789,9 @@ namespace SODA
 					continue;
 				}
 				// Probability markers outside the current sub-board stay hidden.
-				bool b1 = ( nCol < startX || nCol > endX - 1 );
-				bool b2 = ( nRow < startY || nRow > endY - 1 );
-				if ( b1 || b2 )
+				bool bOutCol = ( nCol < startX || nCol > endX - 1 );
+				bool bOutRow = ( nRow < startY || nRow > endY - 1 );
+				if ( bOutCol || bOutRow )
 				{
 					continue;
 				}

@@ -793,8 +793,8 @@ namespace SODA
             {
                 for (int j = 0; j <= MapSize.y; j++)
                 {
-                   bool flag = InitVertexJamCell(i, j);
-                   if (!flag)
+                   bool bHasJamCell = InitVertexJamCell(i, j);
+                   if (!bHasJamCell)
                    {
                        continue;
                    }
@@ -1473,8 +1473,8 @@ namespace SODA
             #endregion
             // Passed by ref because the swap helper may replace the tiles. A move is spent only
             // when it reports a valid swap.
-            bool flag = SwapCookieUtil.swapOperate(ref m_srcTile, ref m_desTile);
-            if (flag)
+            bool bSwapped = SwapCookieUtil.swapOperate(ref m_srcTile, ref m_desTile);
+            if (bSwapped)
             {
                 AudioManager.instance.PlaySwapSound();
                 m_bEnableCheckPosError = true;
@@ -2775,7 +2775,7 @@ namespace SODA
             int nStartY = getSubBoardStartY();
             int nEndX = getSubBoardEndX();
             int nEndY = getSubBoardEndY();
-            bool flag = false;
+            bool bSoundPlayed = false;
             for (int i = nStartX; i < nEndX; i++)
             {
                 for (int j = nStartY; j < nEndY; j++)
@@ -2792,7 +2792,7 @@ namespace SODA
                         continue;
                     }
 
-                    bool flag2 = false;
+                    bool bHasNutOut = false;
                     int nDirFlag = 1;
                     if (m_bSodaLevel)
                     {
@@ -2813,18 +2813,18 @@ namespace SODA
                         {
                             continue;
                         }
-                        flag2 = true;
+                        bHasNutOut = true;
                         break;
                     }
-                    if (!flag2)
+                    if (!bHasNutOut)
                     {
                         continue;
                     }
                     // The rabbit sound plays once per call no matter how many nuts leave.
-                    if (!flag)
+                    if (!bSoundPlayed)
                     {
                         AudioManager.instance.PlayRabbit2Sound();
-                        flag = true;
+                        bSoundPlayed = true;
                     }
                     addTileScore(tileElem);
                     reduceCurLevelNuts(strTag);
@@ -2847,7 +2847,7 @@ namespace SODA
             {
                 return;
             }
-            bool flag = false;
+            bool bSoundPlayed = false;
             TileLayer transLayer = SodaUtil.getLayerByName("trans");
             int nStartX = getSubBoardStartX();
             int nStartY = getSubBoardStartY();
@@ -2869,9 +2869,9 @@ namespace SODA
                     {
                         continue;
                     }
-                    if (!flag)
+                    if (!bSoundPlayed)
                     {
-                        flag = true;
+                        bSoundPlayed = true;
                         AudioManager.instance.PlayRabbit2Sound();
                     }
                     ParticleEffectObj bearEffectObj = ParticleEffectObj.CreateAndShow(bearTile, enumParticleEffectType.EnumPSEffectType_SAVEELEMBEAR);
@@ -2993,7 +2993,7 @@ namespace SODA
             int w = (int)MapSize.x;
             int h = (int)MapSize.y;
 
-            bool flag0 = false;
+            bool bMarked = false;
             int nProp5Num = 0;
             int nLevelID = RamData.level;
             float fTime = 0;
@@ -3015,9 +3015,9 @@ namespace SODA
                     }
                     // Bombed tiles outside the current window are skipped. checkProp5ElemEffect
                     // has already cleared them.
-                    bool flag = i < nStartX || !(i < nEndX);
-                    bool flag2 = j < nStartY || !(j < nEndY);
-                    if (flag || flag2)
+                    bool bOutCol = i < nStartX || !(i < nEndX);
+                    bool bOutRow = j < nStartY || !(j < nEndY);
+                    if (bOutCol || bOutRow)
                     {
                         continue;
                     }
@@ -3039,7 +3039,7 @@ namespace SODA
                     tileElem.m_bUsedProp5Flag = false;
                     tileElem.m_nRemoveType = 31;
                     SodaUtil.markTileNeedRemove(ref tileElem);
-                    flag0 = true;
+                    bMarked = true;
                     m_fStableTime = 0.0f;
                     // Only special pieces count toward the limit, and not in level 110 or when the
                     // bomb was swapped with a basic element.
@@ -3072,7 +3072,7 @@ namespace SODA
 
             // m_bCheckUseProp5 stays set while flagged tiles remain, so the method is called again
             // on later stable frames.
-            if (!flag0 || m_bSwapProp5AndBaseElem)
+            if (!bMarked || m_bSwapProp5AndBaseElem)
             {
                 m_bCheckUseProp5 = false;
                 m_bSwapProp5AndBaseElem = false;
@@ -3102,13 +3102,13 @@ namespace SODA
                     {
                         continue;
                     }
-                    bool flag = i < nStartX || !(i < nEndX);
-                    bool flag2 = j < nStartY || !(j < nEndY);
-                    if (flag || flag2)
+                    bool bOutCol = i < nStartX || !(i < nEndX);
+                    bool bOutRow = j < nStartY || !(j < nEndY);
+                    if (bOutCol || bOutRow)
                     {
                         tileElem.m_bUsedProp5Flag = false;
-                        bool flag3 = LeanTween.isTweening(tileElem.gameObject);
-                        if (flag3)
+                        bool bTweening = LeanTween.isTweening(tileElem.gameObject);
+                        if (bTweening)
                         {
                             LeanTween.cancel(tileElem.gameObject);
                             LeanTween.scale(tileElem.gameObject, new Vector3(1, 1, 1), 0.1f);
@@ -3472,9 +3472,8 @@ namespace SODA
                     {
                         bUseProp2WComplete = false;
                     }
-                    int cc = tileElem.m_dropPath.Count;
-                    bool flag = !tileElem.m_bStableFlag;
-                    if (flag)
+                    bool bUnstable = !tileElem.m_bStableFlag;
+                    if (bUnstable)
                     {
                         // Tiles already marked for removal but still travelling a drop path do not
                         // block stability.
@@ -4657,9 +4656,9 @@ namespace SODA
             cocTile.gameObject.transform.position = pty;
             cocLayer.Tiles[nMaxJointKey] = cocTile;
             cocLayer.Tiles[nMaxJointKey].gameObject.SetActive(false);
-            bool flag = LevelDataMapUtil.instance.isTargetType(strTag);
+            bool bTarget = LevelDataMapUtil.instance.isTargetType(strTag);
             // A grown target obstacle takes one back from the collected count.
-            if (!flag)
+            if (!bTarget)
             {
                 return;
             }
