@@ -193,7 +193,7 @@ public class LevelDataMapUtil : MonoBehaviour
 			{
 				float centy = 4f;  // 步骤结束后移动到第一个绳子所在的大board
 				
-				Vector3 vecBegin, vecStart;
+				Vector3 vecBegin;
 				
 				// Levels without sub-board markers place a 9-row window around the highest nut on
 				// the board.
@@ -204,13 +204,11 @@ public class LevelDataMapUtil : MonoBehaviour
 				if( nRow > nTotalMapHeight-9 )
 				{
 					vecBegin = new Vector3(0f, ((nTotalMapHeight)/2f)-centy, 0f);
-					vecStart = new Vector3(0f, ((nTotalMapHeight)/2f)-(nTotalMapHeight-4.5f), 0f);
 					m_curTileMap.m_gridSubBoardStart = new Grid(nTotalMapHeight-9, 0);
 				}
 				else
 				{
 					vecBegin = new Vector3(0f, ((nTotalMapHeight)/2f)-(nTotalMapHeight-4.5f), 0f);
-					vecStart = new Vector3(0f, ((nTotalMapHeight)/2f)-centy-0.5f, 0f);
 					m_curTileMap.m_gridSubBoardStart = new Grid(0, 0);
 				}
 
@@ -352,8 +350,6 @@ public class LevelDataMapUtil : MonoBehaviour
 	void ParseLevelDataVersion1(ref LevelData data)
 	{
 		m_nTotalSubLevelNum = 1;
-		int nVersion = data.nVersion;;
-		int nLevelID = data.nLevelID;
 		
 		//read map data
 		Transform transform = this.transform.Find("Tile Map");
@@ -645,8 +641,6 @@ public class LevelDataMapUtil : MonoBehaviour
 	/// </summary>
 	void ParseLevelDataMultiLevelCustomProb( ref LevelDataMultiLevelCustomProb data )
 	{
-		int nVersion = data.nVersion;
-		int nLevelID = data.nLevelID;
 		
 		m_mapCustomProb = data.mapCustomProb;
 		
@@ -656,8 +650,6 @@ public class LevelDataMapUtil : MonoBehaviour
 	
 	void ParseLevelDataMultiLevel( ref LevelDataMultiLevel data )
 	{
-		int nVersion = data.nVersion;
-		int nLevelID = data.nLevelID;
 		
 		List<SubLevelData> listSubLevelData = data.listSubLevelData;
 		ParseListSubLevelData( ref listSubLevelData );
@@ -1465,7 +1457,6 @@ public class LevelDataMapUtil : MonoBehaviour
 	{
 		TileLayer elemTileLayer = SodaUtil.getLayerByName("elem");
 		TileLayer dirTileLayer = SodaUtil.getLayerByName("dir");
-		TileLayer metaTileLayer = SodaUtil.getLayerByName("meta");
 		TileLayer noInitTileLayer = SodaUtil.getLayerByName("noInit");
 		
 		for( int x=0; x<tileMap.MapSize.x; x++ )

@@ -260,7 +260,6 @@ namespace SODA {
 
             TileMap.GetInstance().m_fStableTime = 0;
 
-            Vector2 posHoneycomb = psEffect.gameObject.transform.position;
             //取出多少个小蜜蜂飞出去
             float fTime1 = 1.5f;
             int nBeeNum = 3;

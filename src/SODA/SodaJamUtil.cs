@@ -18,7 +18,6 @@ namespace SODA
 		public static bool isCanGrowJam(int nkey)
 		{
 			TileLayer elem_layer = SodaUtil.getLayerByName("elem");
-			TileLayer net_layer = SodaUtil.getLayerByName("net");
 			TileLayer netTerrain_layer = SodaUtil.getLayerByName("netTerrain");
 			TileLayer trans_layer = SodaUtil.getLayerByName("trans");
 			TileLayer cookie_layer = SodaUtil.getLayerByName("cookie");
@@ -124,13 +123,11 @@ namespace SODA
 		/// </summary>
 		public static bool isJamGrid(int nkey)
 		{
-			TileLayer net_layer = SodaUtil.getLayerByName("net");
 			TileLayer netTerrain_layer = SodaUtil.getLayerByName("netTerrain");
 			TileLayer trans_layer = SodaUtil.getLayerByName("trans");
 			TileLayer cookie_layer = SodaUtil.getLayerByName("cookie");
 			TileLayer ice_layer = SodaUtil.getLayerByName("ice");
 			TileLayer coc_layer = SodaUtil.getLayerByName("coc");
-			TileLayer elem_layer = SodaUtil.getLayerByName("elem");
 			TileLayer meta_layer = SodaUtil.getLayerByName("meta");
 
 			if (meta_layer.Tiles[nkey] != null)
@@ -518,9 +515,7 @@ namespace SODA
 			List<int> listHKeys = new List<int>();
 
 			int startCol = TileMap.GetInstance().getSubBoardStartX();
-			int startRow = TileMap.GetInstance().getSubBoardStartY();
 			int endCol = TileMap.GetInstance().getSubBoardEndX();
-			int endRow = TileMap.GetInstance().getSubBoardEndY();
 
 			for (int col = nCol; col >= startCol; col--)
 			{
@@ -579,7 +574,6 @@ namespace SODA
 			for (int i = 0; i < nCount; i++)
 			{
 				int curKey = listHKeys[i];
-				int nRow_ = (int)(curKey / TileMap.GetInstance().MapSize.x);
 				int nCol_ = (int)(curKey % TileMap.GetInstance().MapSize.x);
 
 				// Fills leftward from the source. Existing jam is passed over. Meta cells that
@@ -692,9 +686,7 @@ namespace SODA
 
 			List<int> listVKeys = new List<int>();
 
-			int startCol = TileMap.GetInstance().getSubBoardStartX();
 			int startRow = TileMap.GetInstance().getSubBoardStartY();
-			int endCol = TileMap.GetInstance().getSubBoardEndX();
 			int endRow = TileMap.GetInstance().getSubBoardEndY();
 
 			for (int row = nRow; row >= startRow; row--)
@@ -753,7 +745,6 @@ namespace SODA
 			{
 				int curKey = listVKeys[i];
 				int nRow_ = (int)(curKey / TileMap.GetInstance().MapSize.x);
-				int nCol_ = (int)(curKey % TileMap.GetInstance().MapSize.x);
 
 				if (nRow_ <= nRow)
 				{

@@ -382,7 +382,6 @@ namespace SODA
 			
 			strElemType = tileData.Tag;
             TileLayer tileLayer = getLayerByName("elem");
-            int key = (int)(m_tileMapInstance.MapSize.x * nRow + nCol);
             Vector2 worldPos = GetGridIndexPosInWorldSpace(new Vector2(nCol, nRow));
             GameObject tile = getNewTile(new Vector3(worldPos.x, worldPos.y, 0), tileData, tileLayer.Alpha / 255f,
             tileLayer.SortingLayer);
@@ -919,7 +918,6 @@ namespace SODA
 				return true;
 			}
 			
-			TileLayer layerElem = getLayerByName("elem");
 			
 			// A path start cell that can hold a tile is never a dead corner, because new tiles can
 			// still spawn into it.
@@ -1806,7 +1804,6 @@ namespace SODA
 			
 			m_tileMapInstance.m_bGridStableFlag = false;
 			
-			TileLayer tileLayer = getLayerByName("elem");
 			int nStartRow = getSodaLine();
             for (int i = nStartRow; i > -1 ; i-- )
 			{
@@ -2773,7 +2770,6 @@ namespace SODA
 		{
 			int nSodaLine = getSodaLine();
 			int startY = m_tileMapInstance.getSubBoardStartY();
-			float h = m_tileMapInstance.MapSize.y;
 			// Height counts rows from the sub-board start up to and including the soda line. For
 			// example, line 4 with start 2 gives 3.
 			int nBoardHeight = nSodaLine + 1 - startY;
@@ -2823,7 +2819,6 @@ namespace SODA
 				return;
 			}
 
-			float w = m_tileMapInstance.MapSize.x;
 			float h = m_tileMapInstance.MapSize.y;
             // Converts a row to a world y for the water surface. For example, with 9 rows,
             // fOffsetHalf is 5, so soda line 2 gives 2+2-5 = -1.
@@ -2881,7 +2876,6 @@ namespace SODA
 		{
             Vector3 m = (strtPos + endPos) / 2f;
             Vector3 a = strtPos;
-            Vector3 b = endPos;
 
             // The control point sits off the midpoint at a right angle to the flight line. It is
             // then scaled about the world origin by 0.6 to 1.5, and the opposite side is used if
@@ -3034,7 +3028,7 @@ namespace SODA
 				effTile = tileNetterrain;
 			}
 			
-			ParticleEffectObj curPSEffectObj = ParticleEffectObj.CreateAndShow( effTile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
+			ParticleEffectObj.CreateAndShow( effTile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
 		}
 		
 		// 武光道具使用
@@ -5738,7 +5732,6 @@ namespace SODA
 			{
                 nBaseScore = 6;
 			}
-			int nRealLevel = RamData.level;
 			bool bTargetFlag = LevelDataMapUtil.instance.isTargetType( strTag );
 			if ( bTargetFlag )
 			{

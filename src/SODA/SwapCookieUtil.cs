@@ -377,7 +377,6 @@ namespace SODA
             }
             string curTileTag = srcTile.gameObject.tag;
             string desTileTag = desTile.gameObject.tag;
-            Tile fiveTile = null;
             // Prop types are cleared before dispatch, so the tiles do not go off again as single
             // props during the combo.
             srcTile.m_enumPropType = enumPROPTYPE.PropType_NULL;
@@ -403,7 +402,6 @@ namespace SODA
                 }
                 else if (desTileTag.Contains("_5"))//dst 5
                 {
-                    fiveTile = desTile;
                     fishAnd5Swap(ref srcTile, ref desTile);
                 }
             }
@@ -427,7 +425,6 @@ namespace SODA
                 }
                 else if (desTileTag.Contains("_5"))//dst 5
                 {
-                    fiveTile = desTile;
                     swap4Vand5(ref srcTile, ref desTile);
                 }
             }
@@ -451,7 +448,6 @@ namespace SODA
                 }
                 else if (desTileTag.Contains("_5"))//dst 5
                 {
-                    fiveTile = desTile;
                     swap4Hand5(ref srcTile, ref desTile);
                 }
             }
@@ -475,13 +471,11 @@ namespace SODA
                 }
                 else if (desTileTag.Contains("_5"))//dst 5
                 {
-                    fiveTile = desTile;
                     swapTand5(ref srcTile, ref desTile);
                 }
             }
             else if (curTileTag.Contains("_5"))//src 5
             {
-                fiveTile = srcTile;
                 if (desTileTag.Contains("_fish"))//dst 鱼
                 {
                     fishAnd5Swap(ref srcTile, ref desTile);
@@ -1780,9 +1774,7 @@ namespace SODA
             bool bFlagJam = SodaJamUtil.isJamGrid(nkey);
             //双向消除
             TileLayer elemLayer = SodaUtil.getLayerByName("elem");
-            int nStartX = TileMap.GetInstance().getSubBoardStartX();
             int nStartY = TileMap.GetInstance().getSubBoardStartY();
-            int nEndX = TileMap.GetInstance().getSubBoardEndX();
             int nEndY = TileMap.GetInstance().getSubBoardEndY();
 
             // The column is cleared in both directions from the landing cell, and each direction
@@ -1906,9 +1898,7 @@ namespace SODA
             //双向消除
             TileLayer elemLayer = SodaUtil.getLayerByName("elem");
             int nStartX = TileMap.GetInstance().getSubBoardStartX();
-            int nStartY = TileMap.GetInstance().getSubBoardStartY();
             int nEndX = TileMap.GetInstance().getSubBoardEndX();
-            int nEndY = TileMap.GetInstance().getSubBoardEndY();
 
             // Like the 4V landing, but along the row.
             for (int i = nCol; i >= nStartX; --i)
@@ -2863,7 +2853,7 @@ namespace SODA
                     m_listAutoMatchChain.Clear();
 
                     int nHorLen = getHorizontalChain(pTile, m_listAutoMatchHorizontalChain);
-                    int nVerLen = getVerticalChain(pTile, m_listAutoMatchVerticalChain);
+                    getVerticalChain(pTile, m_listAutoMatchVerticalChain);
                     bool b5Plus = get5PlusChain(ref m_listAutoMatchHorizontalChain, ref m_listAutoMatchVerticalChain, ref m_listAutoMatchChain);
                     //now we have the chain,then deal this chain
                     if (b5Plus)
@@ -3134,8 +3124,8 @@ namespace SODA
                 Tile pTile = curChain[i];
                 horizontalChain.Clear();
                 verticalChain.Clear();            
-                int nHorLen = getHorizontalChain(pTile, horizontalChain);
-                int nVerLen = getVerticalChain(pTile, verticalChain);
+                getHorizontalChain(pTile, horizontalChain);
+                getVerticalChain(pTile, verticalChain);
                 bool b5Plus = get5PlusChain(ref horizontalChain, ref verticalChain,ref resChain);
                 //now we have the chain,then deal this chain
                 if (b5Plus && resChain.Count >= 5)
@@ -3154,8 +3144,8 @@ namespace SODA
                 Tile pTile = curChain[i];
                 horizontalChain.Clear();
                 verticalChain.Clear();            
-                int nHorLen = getHorizontalChain(pTile, horizontalChain);
-                int nVerLen = getVerticalChain(pTile, verticalChain);
+                getHorizontalChain(pTile, horizontalChain);
+                getVerticalChain(pTile, verticalChain);
                 bool bT = getTChain(ref horizontalChain, ref verticalChain, ref resChain);
                 if (bT)
                 {
@@ -3174,7 +3164,7 @@ namespace SODA
                 horizontalChain.Clear();
                 verticalChain.Clear();            
                 int nHorLen = getHorizontalChain(pTile, horizontalChain);
-                int nVerLen = getVerticalChain(pTile, verticalChain);
+                getVerticalChain(pTile, verticalChain);
                 bool b4Chain = get4Chain(ref horizontalChain, ref verticalChain, ref resChain);
                 if (b4Chain)
                 {

@@ -174,7 +174,7 @@ namespace SODA
 				return;
 			}
 			Vector3 newTmpScale = new Vector3(1f, 1f, 1f);
-			LTDescr moveHandleScale = LeanTween.scale(base.gameObject, newTmpScale, 0.2f);
+			LeanTween.scale(base.gameObject, newTmpScale, 0.2f);
 		}
 		
 		public void playBottleBreathAnim()
@@ -432,7 +432,6 @@ namespace SODA
 			if (false == m_bWaitingRemoveBottle && false == tile.m_bWaitingRemoveBottle)
 			{
 				TileLayer coverLayer = SodaUtil.getLayerByName("trans");
-				TileLayer netLayer = SodaUtil.getLayerByName("net");
 				int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * m_nRow) + m_nCol);		//  =(this.m_nRow * MapSize.x) + this.m_nCol;
 				Tile transTile = coverLayer.Tiles[nGridIndex];
 				if (transTile != null)
@@ -1146,15 +1145,12 @@ namespace SODA
 			default:
 				break;
 			}
-			// Only node1..node3 are used (out and back). node4 and node5 are not added to the
-			// path.
+			// The path goes out and back: node1, node2, node3.
 			Vector2 finalLoc = transform.position;
 			List<Vector2> dropPath = new List<Vector2>();
 			Vector2 node1 = finalLoc;
 			Vector2 node2 = node1 + new Vector2(deltaX, deltaY);
 			Vector2 node3 = node1;
-			Vector2 node4 = node3 + new Vector2(deltaX / 3f, deltaY / 3f);
-			Vector2 node5 = node3;
 			dropPath.Add(node1);
 			dropPath.Add(node2);
 			dropPath.Add(node3);
@@ -1170,7 +1166,7 @@ namespace SODA
 				posPath[4 * i + 3] = new Vector3(tmpNode2.x, tmpNode2.y, -5f);
 			}
 			LTBezierPath path2d = new LTBezierPath(posPath);
-			LTDescr moveAction = LeanTween.move(base.gameObject, path2d.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
+			LeanTween.move(base.gameObject, path2d.pts, 0.2f).setEase(LeanTweenType.linear).setOrientToPath2d(false);
 		}
 		
 		/// <summary>
@@ -1209,7 +1205,6 @@ namespace SODA
 			m_dropPath.Clear();
 			m_mapSegMovePaths.Clear();
 			Vector2 lastLoc = SodaUtil.TransformPositionToGridIndex(vStart);
-			int nGridIndex = (int)((SodaUtil.m_tileMapInstance.MapSize.x * lastLoc.y) + lastLoc.x);
 			transform.position = vStart;
 			// Tiles bounce only while the game is running.
 			bool bNeedBounce = m_bEnableBounceFlag && SodaUtil.m_tileMapInstance.m_enumGameStatus == enumGameStatus.STATUS_RUNNING;
@@ -1251,7 +1246,7 @@ namespace SODA
 			Tile curElem = tmpGameObj.GetComponent(typeof(Tile)) as Tile;
 			if (curElem != null)
 			{
-				LTDescr moveHandleScale = LeanTween.scale(base.gameObject, new Vector3(1f, 1f, 1f), 0.09f);
+				LeanTween.scale(base.gameObject, new Vector3(1f, 1f, 1f), 0.09f);
 			}
 		}
 		
@@ -1272,7 +1267,7 @@ namespace SODA
 			Tile curElem = tmpGameObj.GetComponent(typeof(Tile)) as Tile;
 			if (curElem != null)
 			{
-				LTDescr moveHandleScale = LeanTween.scale(base.gameObject, new Vector3(1f, 1f, 1f), 0.06f);
+				LeanTween.scale(base.gameObject, new Vector3(1f, 1f, 1f), 0.06f);
 			}
 		}
 		

@@ -329,7 +329,6 @@ namespace SODA
 
         public void initTileMap()
         {
-            int nLevelID = RamData.level;
             m_nSubLevelIndex = LevelDataMapUtil.instance.m_nCurMapIndex;
             SodaUtil.InitTileMapInstance(this);
             initWheels();
@@ -541,13 +540,12 @@ namespace SODA
                         if (portalTile != null)
                         {
                             portalTile.gameObject.SetActive(false);
-                            Vector2 gridVecor = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(j, i));
                             enumParticleEffectType enumType = enumParticleEffectType.EnumPSEffectType_PORTALIN;
                             if (portalTile.m_strTag == "portalOut")
                             {
                                 enumType = enumParticleEffectType.EnumPSEffectType_PORTALOUT;
                             }
-                            ParticleEffectObj effectobj = ParticleEffectObj.CreateAndShow(portalTile, enumType);
+                            ParticleEffectObj.CreateAndShow(portalTile, enumType);
                         }
                     }
 
@@ -1117,7 +1115,6 @@ namespace SODA
             Vector3 posTile = Camera.main.ScreenToWorldPoint(pos);
             float fx = posTile.x;
             float fy = posTile.y;
-            float fz = posTile.z;
 
             CookieLog.Log(fx +  "   ,   " + fy);
         }
@@ -1225,7 +1222,6 @@ namespace SODA
                     }
                 }
 
-                Vector2 v = SodaUtil.GetGridIndexPosInWorldSpace(index);
                 int nKey = (int)(MapSize.x * index.y + index.x);
 
                 // The key equal to the length passes this check. The clamp above keeps the index
@@ -1298,7 +1294,6 @@ namespace SODA
             int col = (int)index.x;
             string strItemKey = LevelDataMapUtil.instance.m_GameSceneUI.getCurGameItemKey();
 
-            TileLayer metaLayer = SodaUtil.getLayerByName("meta");
             TileLayer elemLayer = SodaUtil.getLayerByName("elem");
             int nkey = (int)(MapSize.x * row + col);
 
@@ -1326,7 +1321,6 @@ namespace SODA
                     if(m_nCurGameItemSelRow != row || m_nCurGameItemSelCol != col)
                     {
                         GameObject goEffectObj = this.m_GameItemSelEffect.getEffectGO();
-                        Vector2 v1 = SodaUtil.GetGridIndexPosInWorldSpace(new Vector3(m_nCurGameItemSelCol, m_nCurGameItemSelRow, -5f));
                         Vector2 v2 = SodaUtil.GetGridIndexPosInWorldSpace(new Vector3(col, row, -5f));
 
                         m_nCurGameItemSelRow = row;
@@ -1577,7 +1571,6 @@ namespace SODA
             AudioManager.instance.PlayUseBoostSound();
             m_nAutoMatchNum = 0;
             m_fStableTime = 0.0f;
-            Vector2 pos = SodaUtil.GetGridIndexPosInWorldSpace(new Vector2(col, row));
             this.m_GameItemSelEffect.useBoosterItemEffect();
             if (strItemKey == Config.GAMEITEM_KEY[0])
             {
@@ -1896,7 +1889,7 @@ namespace SODA
             Tile tile = go.GetComponent(typeof(Tile)) as Tile;
             if (tile != null)
             {
-                LTDescr t = LeanTween.scale(tile.gameObject, new Vector3(1f, 1f, 1f), 0.15f);
+                LeanTween.scale(tile.gameObject, new Vector3(1f, 1f, 1f), 0.15f);
                 tile.m_bStableFlag = true;
             }
         }
@@ -1973,7 +1966,7 @@ namespace SODA
 
                     if (bClickOnFlag)
                     {
-                        ParticleEffectObj effectobj = ParticleEffectObj.CreateAndShow(rewardTile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
+                        ParticleEffectObj.CreateAndShow(rewardTile, enumParticleEffectType.EnumPSEffectType_BOMBT2);
                         scaleTileAnimation(rewardTile.gameObject);
                     }
                     else
@@ -1991,7 +1984,7 @@ namespace SODA
             Tile tile = go.GetComponent(typeof(Tile)) as Tile;
             if (tile != null)
             {
-                LTDescr t = LeanTween.scale(go, new Vector3(1.08f, 1.08f, 1f), 0.2f).setLoopPingPong();
+                LeanTween.scale(go, new Vector3(1.08f, 1.08f, 1f), 0.2f).setLoopPingPong();
             }
         }
 
@@ -2506,7 +2499,7 @@ namespace SODA
             {
                 return;
             }
-            LTDescr t = LeanTween.rotate(go, new Vector3(0f, 0f, -5.0f), 0.1f).setRepeat(2).setLoopPingPong();
+            LeanTween.rotate(go, new Vector3(0f, 0f, -5.0f), 0.1f).setRepeat(2).setLoopPingPong();
         }
 
 
@@ -4066,7 +4059,6 @@ namespace SODA
 
         void shuffle()
         {
-            TileLayer elemLayer = SodaUtil.getLayerByName("elem");
             List<Tile> allBasicTiles = new List<Tile>();
             getAllBasicTiles(ref allBasicTiles);
             int nall = allBasicTiles.Count;
@@ -4131,7 +4123,6 @@ namespace SODA
         
         void shuffle_new()
         {
-            TileLayer elemLayer = SodaUtil.getLayerByName("elem");
             List<Tile> allBasicTiles = new List<Tile>();
             getAllBasicTiles(ref allBasicTiles);
             int nall = allBasicTiles.Count;
@@ -4176,10 +4167,9 @@ namespace SODA
                 }
                 foreach (int ntile0 in dicIndexExchange.Keys)
                 {
-                    int ntile00 = ntile0;
-                    int ntile11 = dicIndexExchange[ntile0];
-                    Tile tile0 = allBasicTiles[ntile00];
-                    Tile tile1 = allBasicTiles[ntile11];
+                    int ntile1 = dicIndexExchange[ntile0];
+                    Tile tile0 = allBasicTiles[ntile0];
+                    Tile tile1 = allBasicTiles[ntile1];
                     SodaUtil.swapTileInMemory(ref tile0, ref tile1);
                 }
 
@@ -4190,10 +4180,9 @@ namespace SODA
                 // after the loop.
                 foreach (int ntile0 in dicIndexExchange.Keys)
                 {
-                    int ntile00 = ntile0;
-                    int ntile11 = dicIndexExchange[ntile0];
-                    Tile tile0 = allBasicTiles[ntile00];
-                    Tile tile1 = allBasicTiles[ntile11];
+                    int ntile1 = dicIndexExchange[ntile0];
+                    Tile tile0 = allBasicTiles[ntile0];
+                    Tile tile1 = allBasicTiles[ntile1];
                     SodaUtil.swapTileInMemory(ref tile0, ref tile1);
                 }
                 if (bflag)
@@ -4213,10 +4202,9 @@ namespace SODA
             Debug.Log(nShuffleNum.ToString());
             foreach (int ntile0 in dicIndexExchange.Keys)
             {
-                int ntile00 = ntile0;
-                int ntile11 = dicIndexExchange[ntile0];
-                Tile tile0 = allBasicTiles[ntile00];
-                Tile tile1 = allBasicTiles[ntile11];
+                int ntile1 = dicIndexExchange[ntile0];
+                Tile tile0 = allBasicTiles[ntile0];
+                Tile tile1 = allBasicTiles[ntile1];
                 SodaUtil.SuffleSwapTwoTile(ref tile0, ref tile1);
             }
             
@@ -4463,7 +4451,6 @@ namespace SODA
 
         void modifyIce1Texture(int key)
         {
-            TileLayer bearLayer = SodaUtil.getLayerByName("bear");
             TileLayer iceLayer = SodaUtil.getLayerByName("ice");
             Tile ice1 = iceLayer.Tiles[key];
             if (ice1 == null)
