@@ -25,12 +25,12 @@ public class DailyBonusScript : MonoBehaviour {
 		GameObject popPanelPrefab = Resources.Load<GameObject>("prefabs/Panel/DailyBonusPanel");
 		GameObject rewardPanel = GameObject.Instantiate(popPanelPrefab);
 
-		Transform newP = parent;
-		Transform p2 = parent.Find ("popPanelCanvas");
-		if (p2 != null) {
-			newP = p2;
+		Transform targetParent = parent;
+		Transform popParent = parent.Find ("popPanelCanvas");
+		if (popParent != null) {
+			targetParent = popParent;
 		}
-		rewardPanel.transform.SetParent(newP, false);
+		rewardPanel.transform.SetParent(targetParent, false);
 		DailyBonusScript script = rewardPanel.GetComponent<DailyBonusScript>();
 		script.InitAndShow();
 
