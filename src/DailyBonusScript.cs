@@ -110,7 +110,7 @@ public class DailyBonusScript : MonoBehaviour {
 				Util.FLURRYPARAM flurryParam;
 				flurryParam = new Util.FLURRYPARAM ();
 				flurryParam.reset ();
-				Util.setFlurryInfo ("rewardBonus_event", flurryParam);
+				Util.setFlurryInfo (Util.EVENTKEY_DAILYBONUS, flurryParam);
 
 				
 				HideAndDestroy();
