@@ -2274,15 +2274,15 @@ namespace SODA
 
             // The flight path bends through a point at 60% of the way toward the target in x, at
             // the start height.
-            float deltaX = 0.4f * posEffect.x + 0.6f * posTarget.x;
-            Vector2 posPathMid = new Vector2(deltaX, posEffect.y);
+            float fMidX = 0.4f * posEffect.x + 0.6f * posTarget.x;
+            Vector2 posPathMid = new Vector2(fMidX, posEffect.y);
             float d1 = Vector2.Distance(posEffect, posPathMid);
             float d2 = Vector2.Distance(posPathMid, posTarget);
-            float ddd = d1 + d2;
+            float fPathLength = d1 + d2;
             // Flight time grows slower than distance. Example: path length 8 gives 8^0.7 ≈ 4.29,
             // times 0.16 ≈ 0.69 s.
-            float ddd2 = (float)Math.Pow(ddd, 0.7);
-            float ftime = 0.16f * ddd2;
+            float fTimeScale = (float)Math.Pow(fPathLength, 0.7);
+            float ftime = 0.16f * fTimeScale;
 
             GameObject goMove = psEffectObj.getEffectGO();
             LTBezierPath ltpath = new LTBezierPath(new Vector3[] { posEffect, posPathMid, posPathMid, posTarget });
@@ -2310,13 +2310,13 @@ namespace SODA
 
             Vector2 posEffect = posTargetElem;
 
-            float deltaX = 0.4f * posEffect.x + 0.6f * posTarget.x;
-            Vector2 posPathMid = new Vector2(deltaX, posEffect.y);
+            float fMidX = 0.4f * posEffect.x + 0.6f * posTarget.x;
+            Vector2 posPathMid = new Vector2(fMidX, posEffect.y);
             float d1 = Vector2.Distance(posEffect, posPathMid);
             float d2 = Vector2.Distance(posPathMid, posTarget);
-            float ddd = d1 + d2;
-            float ddd2 = (float)Math.Pow(ddd, 0.7);
-            float ftime = 0.16f * ddd2;
+            float fPathLength = d1 + d2;
+            float fTimeScale = (float)Math.Pow(fPathLength, 0.7);
+            float ftime = 0.16f * fTimeScale;
 
             GameObject goMove = getCollectEffectTargetObj(strTag, posEffect, ftime);
             if (goMove == null)
