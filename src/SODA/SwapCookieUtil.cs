@@ -3224,8 +3224,8 @@ namespace SODA
             }
             resChain.Clear();          
             List<Tile> sortTiles = new List<Tile>();
-            bool bflag = getSquareChain(ref tile, ref resChain, ref sortTiles);
-            if (bflag)
+            bool bSquare = getSquareChain(ref tile, ref resChain, ref sortTiles);
+            if (bSquare)
             {
                 return true;
             }

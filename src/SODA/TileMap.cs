@@ -4081,7 +4081,7 @@ namespace SODA
                 }
                 Tile tileDes;
                 Tile tileSrc;
-                bool bflag = SwapCookieUtil.isMatch3Enable(out tileDes, out tileSrc, false);
+                bool bHasMatch = SwapCookieUtil.isMatch3Enable(out tileDes, out tileSrc, false);
                 // Undoing the same pairs restores the original layout. The chosen nhalf is kept
                 // for the animated swap below.
                 for (int i = 0; i < nhalf; i++)
@@ -4090,7 +4090,7 @@ namespace SODA
                     Tile tile1 = allBasicTiles[i + nhalf];
                     SodaUtil.swapTileInMemory(ref tile0, ref tile1);
                 }
-                if (bflag)
+                if (bHasMatch)
                 {
                     break;
                 }
@@ -4175,7 +4175,7 @@ namespace SODA
 
                 Tile tileDes;
                 Tile tileSrc;
-                bool bflag = SwapCookieUtil.isMatch3Enable(out tileDes, out tileSrc, false);
+                bool bHasMatch = SwapCookieUtil.isMatch3Enable(out tileDes, out tileSrc, false);
                 // Reverts the trial swaps so only the accepted pairing is applied, with animation,
                 // after the loop.
                 foreach (int ntile0 in dicIndexExchange.Keys)
@@ -4185,7 +4185,7 @@ namespace SODA
                     Tile tile1 = allBasicTiles[ntile1];
                     SodaUtil.swapTileInMemory(ref tile0, ref tile1);
                 }
-                if (bflag)
+                if (bHasMatch)
                 {
                     break;
                 }
@@ -4565,8 +4565,8 @@ namespace SODA
         {
             StartCoroutine(delNetTerrainEffect(nMaxJointKey));
 
-            bool bflag = LevelDataMapUtil.instance.isTargetType("netTerrain");
-            if (bflag)
+            bool bNetTerrainTarget = LevelDataMapUtil.instance.isTargetType("netTerrain");
+            if (bNetTerrainTarget)
             {
                 LevelDataMapUtil.instance.m_targetParams.addNetTerrain(-1);
             }
@@ -4861,8 +4861,8 @@ namespace SODA
             yield return new WaitForSeconds(ftime);
             // Skipped when the cell already has jam, so the score and target count are not added
             // twice.
-            bool bflag = SodaJamUtil.isJamGrid(nkey);
-            if (bflag)
+            bool bJamGrid = SodaJamUtil.isJamGrid(nkey);
+            if (bJamGrid)
             {
                 CookieLog.Log("-----IEnumerator delayGrowJamFun(int nkey, float ftime)------");
                 yield break;
